@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class BBlackOverlayForAds : MonoBehaviour
+{
+    public static BBlackOverlayForAds Instance;
+
+    public GameObject BlackOverlayForAds;
+    
+    private void Start()
+    {
+        Instance = null;
+    }
+
+    private void OnDestroy()
+    {
+        Instance = null;
+    }
+}
