@@ -49,7 +49,7 @@ public class BCoroutine : MonoBehaviour
 		_action();
     }
 
-    public static void WaitAndPerform(Action _action, float _delay)
+    public static void WaitAndPerform(Action _action, float _delay = -1f)
     {
         Instance.StartCoroutine(waitAndPerform(_action, _delay));
     }

@@ -55,6 +55,7 @@ public class BFirsttimeLegalOverlay : BBaseOverlay
             // Starting the one-second lockout first blocks double taps while the save and scene
             // change run.
             StartCoroutine(waitForAllowedToClick());
+            BTitleScene.HasSeenAgreement = true;
             SaveLoadManager.Save();
             // This flag is what Awake checks on the next launch.
             PlayerPrefs.SetString("hasSeenAgreement", "true");

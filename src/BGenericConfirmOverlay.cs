@@ -40,6 +40,7 @@ public class BGenericConfirmOverlay : BBaseOverlay
         // These flags are captured per call, so each listener runs at most once even on repeated
         // clicks.
         bool confirmCalled = false;
+        Instance.confirm.gameObject.SetActive(true);
         Instance.confirm.onClick.AddListener(() =>
         {
             if (!confirmCalled)
@@ -95,8 +96,6 @@ public class BGenericConfirmOverlay : BBaseOverlay
         bool success = SpawnConfirm(_header, _body, _onClose);
         if (success)
         {
-            // The confirm button is hidden here but not reactivated in SpawnConfirm, so later
-            // dialogs still lack it unless something else restores it.
             Instance.confirm.gameObject.SetActive(false);
         }
         

@@ -305,7 +305,7 @@ public class BResultsOverlay : BBaseOverlay
             }
         }));
 
-        BAudioManager.Instance.PlayMusic(resultsMusic);
+        BAudioManager.Instance.PlayMusic(resultsMusic, null, 0f);
     }
 
     private void OnDestroy()

@@ -1,0 +1,45 @@
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class SaveTests
+{
+    [Fact]
+    public void SavedProgressComesBackFromThePrefsFile()
+    {
+        TestGame.Fresh();
+        SaveLoadManager.Load();
+        PlayerManager.CoinCount = 1234;
+        PlayerManager.UnlockCharacter(Character.Panda);
+        BAudioManager.MusicMuted = true;
+        SaveLoadManager.Save();
+
+        PlayerManager.Instance = new PlayerManager();
+        BAudioManager.MusicMuted = false;
+        TestGame.Restart();
+        SaveLoadManager.Load();
+
+        Assert.Equal(1234u, PlayerManager.CoinCount);
+        Assert.True(PlayerManager.IsCharacterUnlocked(Character.Panda));
+        Assert.False(PlayerManager.IsCharacterUnlocked(Character.Gumball));
+        Assert.True(BAudioManager.MusicMuted);
+    }
+
+    [Fact]
+    public void ASaveThatDoesNotDecodeFallsBackToDefaults()
+    {
+        TestGame.Fresh();
+        PlayerManager.CoinCount = 99;
+        PlayerPrefs.SetInt("length", 1);
+        PlayerPrefs.SetString("chunk_0", "not base64 at all!");
+        PlayerPrefs.Save();
+        BTitleScene.HasSeenAgreement = true;
+
+        SaveLoadManager.Load();
+
+        Assert.Equal(0u, PlayerManager.CoinCount);
+        Assert.False(BTitleScene.HasSeenAgreement);
+        Assert.True(BTutorialManager.InTutorial);
+    }
+}
