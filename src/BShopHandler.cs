@@ -231,7 +231,7 @@ public class BShopHandler : MonoBehaviour
 	    yield return new WaitForSeconds(1.5f);
 	    SeenShopTutorial = true;
 	    SaveLoadManager.Save();
-	    BUpgradeConfirmOverlay.InitBuyOrEquipCanvas("Let's Party!", "Welcome to the shop! Here you can buy all sorts of items and upgrades to max out your runs. Tap an item's button for more info about it before you buy. Browse the different tabs to see what's for sale, and dont forget to check out the full cast of available characters!\n\nNow go spend those hard-earned coins!", string.Empty, null, 0, CurrencyType.Free, null, true);
+	    BUpgradeConfirmOverlay.InitBuyOrEquipCanvas("Let's Party!", "Welcome to the shop! Here you can buy all sorts of items and upgrades to max out your runs. Tap an item's button for more info about it before you buy. Browse the different tabs to see what's for sale, and dont forget to check out the full cast of available characters!\n\nNow go spend those hard-earned coins!", string.Empty, null, 0, BUpgradeConfirmOverlay.CurrencyType.Free, null, true);
 	    yield return new WaitForSeconds(1f);
 	    inputBlocker.SetActive(false);
     }
@@ -263,7 +263,7 @@ public class BShopHandler : MonoBehaviour
 			description = "Outfits are the ultimate way to prove you're the coolest Party Dasher around! Buy new schnazzy duds for each unlocked character and become the life of the party!";
 		}
 		
-		BUpgradeConfirmOverlay.InitBuyOrEquipCanvas(title, description, string.Empty, null, 0, CurrencyType.Free, null, true);
+		BUpgradeConfirmOverlay.InitBuyOrEquipCanvas(title, description, string.Empty, null, 0, BUpgradeConfirmOverlay.CurrencyType.Free, null, true);
 	}
 
     public void PurchaseAction()

@@ -1,0 +1,55 @@
+// BPaintball: pooled paintball / thrown-shard projectile that goes back to its pool.
+using UnityEngine;
+
+/// <summary>
+/// A pooled projectile (paintballs and the thrown shards). BEffectsPool sets handle (the pool) and
+/// launches it through rb. It goes back to its pool when it hits something solid or after
+/// lifetime seconds.
+/// </summary>
+public class BPaintball : MonoBehaviour
+{
+    public ObjectPool handle;
+    public Rigidbody2D rb;
+
+    [SerializeField] private float lifetime = 1f;
+    private float timeLeft;
+
+    private void Awake()
+    {
+        if (rb == null)
+        {
+            rb = GetComponent<Rigidbody2D>();
+        }
+    }
+
+    private void OnEnable()
+    {
+        timeLeft = lifetime;
+    }
+
+    private void Update()
+    {
+        timeLeft -= Time.deltaTime;
+        if (timeLeft <= 0f)
+        {
+            release();
+        }
+    }
+
+    private void OnCollisionEnter2D(Collision2D _collision)
+    {
+        release();
+    }
+
+    private void release()
+    {
+        if (handle != null)
+        {
+            handle.Release(gameObject);
+        }
+        else
+        {
+            gameObject.SetActive(false);
+        }
+    }
+}

@@ -1,0 +1,306 @@
+// BPlayerAgent: the player's health, damage, invulnerability and shield; registers the player with PlayerManager.
+using UnityEngine;
+
+/// <summary>
+/// Health and damage of the player, on the player root next to BCharacterMove. In Awake it becomes
+/// PlayerManager.PlayerHandle and sets the run's base and acquired stats for the active character.
+/// Max health is the character's base health pips plus the bought ones; health carries over
+/// between stages through PlayerManager.PlayerHealthProxy. Every change of health is reported
+/// through HandlePlayerHealthChange. Taking damage gives a short invulnerability; death opens the
+/// results.
+/// </summary>
+public class BPlayerAgent : MonoBehaviour
+{
+    public delegate void OnHealthChange(int _health, int _max);
+
+    /// <summary>
+    /// Seconds of invulnerability after taking damage or after a timed call.
+    /// </summary>
+    private const float damageInvulnerableTime = 1f;
+    private const float timedInvulnerableTime = 1f;
+    private const float knockbackForce = 7f;
+    private const float knockbackTime = 0.25f;
+    private const float instantKillLaunchSpeed = 10f;
+
+    public static OnHealthChange HandlePlayerHealthChange;
+    public static bool InFinalBurn;
+    public static bool DoneHaloOnce;
+    public static bool DoneFinalBurnOnce;
+
+    private Rigidbody2D rb;
+    private bool invulnerableUntilStopped;
+    private float invulnerableTimeLeft;
+    private float knockbackTimeLeft;
+    private bool hasShield;
+
+    public int Health { get; private set; }
+    public int MaxHealth { get; private set; }
+    public bool IsDead { get; private set; }
+
+    public bool InKnockback
+    {
+        get { return knockbackTimeLeft > 0f; }
+    }
+
+    public bool IsInvulnerable
+    {
+        get { return invulnerableUntilStopped || invulnerableTimeLeft > 0f; }
+    }
+
+    /// <summary>
+    /// Bonus added to the run speeds. BCharacterMove reads it once in its Awake. No speed bonus is
+    /// applied yet.
+    /// </summary>
+    public float Speed
+    {
+        get { return 0f; }
+    }
+
+    /// <summary>
+    /// Size of the player's body collider (used for knockbacks that must not go through walls).
+    /// </summary>
+    public Vector2 ColliderSize
+    {
+        get
+        {
+            Collider2D body = GetComponentInChildren<PolygonCollider2D>();
+            if (body == null)
+            {
+                body = GetComponentInChildren<Collider2D>();
+            }
+
+            return body != null ? (Vector2)body.bounds.size : Vector2.one;
+        }
+    }
+
+    private void Awake()
+    {
+        rb = GetComponent<Rigidbody2D>();
+
+        Character character = PlayerManager.ActiveCharacter;
+        PlayerManager.PlayerHandle = this;
+        PlayerManager.CurrentBaseStat = baseStatsFor(character);
+        PlayerManager.CurrentAcquiredStat = PlayerManager.Instance[character];
+
+        MaxHealth = System.Math.Max(1, PlayerManager.CurrentBaseStat[StatType.Health] + PlayerManager.CurrentAcquiredStat[StatType.Health]);
+        // A proxy of -1 means a fresh run; otherwise the health left at the end of the last stage.
+        int carried = PlayerManager.PlayerHealthProxy;
+        setHealth(carried > 0 ? System.Math.Min(carried, MaxHealth) : MaxHealth);
+
+        if (PlayerManager.CanUseGear(Gear.Shield))
+        {
+            InitShield();
+        }
+    }
+
+    private void Update()
+    {
+        if (invulnerableTimeLeft > 0f)
+        {
+            invulnerableTimeLeft -= Time.deltaTime;
+        }
+
+        if (knockbackTimeLeft > 0f)
+        {
+            knockbackTimeLeft -= Time.deltaTime;
+        }
+    }
+
+    private void OnDestroy()
+    {
+        if (PlayerManager.PlayerHandle == this)
+        {
+            PlayerManager.PlayerHandle = null;
+        }
+    }
+
+    /// <summary>
+    /// Loses _damage hearts and is pushed along _knockback, unless dead or invulnerable. A shield
+    /// takes the hit instead. Reaching 0 hearts kills the player.
+    /// </summary>
+    public void TakeDamage(int _damage, Vector2 _knockback)
+    {
+        if (IsDead || IsInvulnerable || _damage <= 0)
+        {
+            return;
+        }
+
+        if (hasShield)
+        {
+            DeactivateShield();
+            MakePlayerInvulnerableTimed(true);
+            return;
+        }
+
+        setHealth(Health - _damage);
+
+        if (GetComponent<BCharacterMove>() != null)
+        {
+            BCharacterMove.InterruptReboundOnDamage();
+        }
+
+        if (Health <= 0)
+        {
+            die();
+            return;
+        }
+
+        applyKnockback(_knockback);
+        MakePlayerInvulnerableTimed(true);
+    }
+
+    /// <summary>
+    /// Gains _amount hearts, up to MaxHealth. Does nothing while dead.
+    /// </summary>
+    public void Heal(int _amount)
+    {
+        if (IsDead || _amount <= 0)
+        {
+            return;
+        }
+
+        setHealth(System.Math.Min(MaxHealth, Health + _amount));
+    }
+
+    /// <summary>
+    /// Brings a dead player back with full health and a short invulnerability.
+    /// </summary>
+    public void Revive()
+    {
+        if (!IsDead)
+        {
+            return;
+        }
+
+        IsDead = false;
+        setHealth(MaxHealth);
+        BCharacterMove.OnRevive();
+        MakePlayerInvulnerableTimed(true);
+    }
+
+    /// <summary>
+    /// Kills the player whatever the health or invulnerability, launching it along _direction.
+    /// </summary>
+    public void DoInstantKill(Vector2 _direction)
+    {
+        if (IsDead)
+        {
+            return;
+        }
+
+        if (rb != null)
+        {
+            rb.velocity = _direction * instantKillLaunchSpeed;
+        }
+
+        setHealth(0);
+        die();
+    }
+
+    /// <summary>
+    /// Invulnerable until StopInvulnerable (combo mode).
+    /// </summary>
+    public void MakePlayerInvulnerable()
+    {
+        invulnerableUntilStopped = true;
+    }
+
+    /// <summary>
+    /// Invulnerable for a short time. _afterDamage picks the after-damage length; the secret-room
+    /// exit passes false.
+    /// </summary>
+    public void MakePlayerInvulnerableTimed(bool _afterDamage)
+    {
+        float time = _afterDamage ? damageInvulnerableTime : timedInvulnerableTime;
+        invulnerableTimeLeft = Mathf.Max(invulnerableTimeLeft, time);
+    }
+
+    /// <summary>
+    /// Ends both kinds of invulnerability.
+    /// </summary>
+    public void StopInvulnerable()
+    {
+        invulnerableUntilStopped = false;
+        invulnerableTimeLeft = 0f;
+    }
+
+    /// <summary>
+    /// Gives the Shield gear's shield, which takes the next hit.
+    /// </summary>
+    public void InitShield()
+    {
+        hasShield = true;
+    }
+
+    public void DeactivateShield()
+    {
+        hasShield = false;
+    }
+
+    /// <summary>
+    /// What happens once the player has died; the results overlay opens.
+    /// </summary>
+    protected virtual void onDeath()
+    {
+        BResultsOverlay.InitResults();
+    }
+
+    private void die()
+    {
+        IsDead = true;
+        StopInvulnerable();
+        knockbackTimeLeft = 0f;
+        onDeath();
+    }
+
+    private void applyKnockback(Vector2 _knockback)
+    {
+        if (rb == null || (Mathf.Approximately(_knockback.x, 0f) && Mathf.Approximately(_knockback.y, 0f)))
+        {
+            return;
+        }
+
+        knockbackTimeLeft = knockbackTime;
+        Utilities.DoSafeKnockback(rb, ColliderSize, _knockback, knockbackForce, knockbackTime, null, null);
+    }
+
+    private void setHealth(int _health)
+    {
+        Health = System.Math.Max(0, _health);
+        PlayerManager.PlayerHealthProxy = Health;
+
+        if (HandlePlayerHealthChange != null)
+        {
+            HandlePlayerHealthChange(Health, MaxHealth);
+        }
+    }
+
+    private static BaseStats baseStatsFor(Character _character)
+    {
+        switch (_character)
+        {
+            case Character.IceBear:
+                return DesignValues.Ice.Stats;
+            case Character.Panda:
+                return DesignValues.Panda.Stats;
+            case Character.Gumball:
+                return DesignValues.Gumball.Stats;
+            case Character.Darwin:
+                return DesignValues.Darwin.Stats;
+            case Character.Anais:
+                return DesignValues.Anais.Stats;
+            case Character.Penny:
+                return DesignValues.Penny.Stats;
+            case Character.FourArms:
+                return DesignValues.FourArms.Stats;
+            case Character.Heatblast:
+                return DesignValues.Heatblast.Stats;
+            case Character.XLR8:
+                return DesignValues.XLR8.Stats;
+            case Character.ShockRock:
+                return DesignValues.ShockRock.Stats;
+            default:
+                return DesignValues.Grizz.Stats;
+        }
+    }
+}

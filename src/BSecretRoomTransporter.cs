@@ -1,0 +1,24 @@
+// BSecretRoomTransporter: the secret-room door tile placed at level edges and in rooms.
+using UnityEngine;
+
+/// <summary>
+/// Door between the level and a secret room. After the player comes back out of a room,
+/// SecretRoomManager calls OnExitSecretRoom on the nearest transporter, which closes it for good.
+/// </summary>
+public class BSecretRoomTransporter : MonoBehaviour
+{
+    /// <summary>
+    /// True once the player has been through this door and back.
+    /// </summary>
+    public bool Used { get; private set; }
+
+    public void OnExitSecretRoom()
+    {
+        Used = true;
+
+        foreach (Collider2D trigger in GetComponentsInChildren<Collider2D>())
+        {
+            trigger.enabled = false;
+        }
+    }
+}

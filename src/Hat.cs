@@ -1,0 +1,40 @@
+// The hats (game enum). None is value 0 (unlocked by default, "unequip"); the rest follow
+// ShopItemInventory.HatItems, because the shop maps list index i to GetEnum<Hat>(i + 1).
+
+/// <summary>
+/// Hats in shop order. Names are also the CMS "lockedHats" keys.
+/// </summary>
+public enum Hat
+{
+    None,
+    BlossomBow,
+    UncleGrandpa,
+    Balloons,
+    PBTiara,
+    BunnyEars,
+    SailorHat,
+    SharkHat,
+    BlooHelmet,
+    Octopus,
+    BaseballCap,
+    TopHat,
+    CowboyHat,
+    PinkFeather,
+    Sombrero,
+    Farmer,
+    Viking,
+    Pirate,
+    DiscoHelmet,
+    Dictator,
+    Cheese,
+    Donut,
+    MojoHelmet,
+    SupaFly,
+    Bobby,
+    CookieCat,
+    PearlsCrown,
+    RainbowUnicornHorn,
+    EdPlunger,
+    AkuHorns,
+    Knight
+}
