@@ -26,6 +26,8 @@ public static class HostGame
 
         registered = true;
         BootScenes.Register();
+        UpgradeScene.Register();
+        GameplayScene.Register();
     }
 
     public static void Boot()
@@ -52,6 +54,36 @@ public static class HostGame
         }
 
         button.onClick.Invoke();
+        Engine.Frame();
+        return true;
+    }
+
+    /// <summary>
+    /// Swipes the scroll view holding the object named _name by _amount of its range, then lifts
+    /// the finger (drag, then end of drag, to the object's drag handlers).
+    /// </summary>
+    public static bool Drag(string _name, float _amount)
+    {
+        GameObject target = Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).LastOrDefault(g => g.name == _name);
+        ScrollRect scroll = target == null ? null : target.GetComponentInParent<ScrollRect>();
+        if (scroll == null)
+        {
+            return false;
+        }
+
+        PointerEventData data = new PointerEventData(null);
+        scroll.horizontalNormalizedPosition += _amount;
+        foreach (IDragHandler handler in target.GetComponents<MonoBehaviour>().OfType<IDragHandler>())
+        {
+            handler.OnDrag(data);
+        }
+
+        Engine.Frame();
+        foreach (IEndDragHandler handler in target.GetComponents<MonoBehaviour>().OfType<IEndDragHandler>())
+        {
+            handler.OnEndDrag(data);
+        }
+
         Engine.Frame();
         return true;
     }

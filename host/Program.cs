@@ -28,6 +28,11 @@ public static class Program
                 case "up":
                     report(HostGame.Up(arg), arg);
                     break;
+                case "drag":
+                    int space = arg.LastIndexOf(' ');
+                    float amount = 0;
+                    report(space > 0 && float.TryParse(arg.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out amount) && HostGame.Drag(arg.Substring(0, space), amount), arg);
+                    break;
                 case "wait":
                     float seconds;
                     if (float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
@@ -42,10 +47,15 @@ public static class Program
                 case "show":
                     Console.Write(HostGame.Show());
                     break;
+                case "background":
+                case "foreground":
+                    UnityEngine.Engine.SetApplicationPause(parts[0] == "background");
+                    UnityEngine.Engine.Frame();
+                    break;
                 case "quit":
                     return;
                 default:
-                    Console.WriteLine("commands: tap NAME, down NAME, up NAME, wait SECONDS, show, quit");
+                    Console.WriteLine("commands: tap NAME, down NAME, up NAME, drag NAME AMOUNT, wait SECONDS, background, foreground, show, quit");
                     break;
             }
         }

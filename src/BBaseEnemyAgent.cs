@@ -1,16 +1,26 @@
-// BBaseEnemyAgent: base class of the enemies (health, damage and knockback).
+// BBaseEnemyAgent: the enemies (one prefab per EnemyType): health, chasing, contact damage, knockback and death.
 using UnityEngine;
 
 /// <summary>
-/// Base of every enemy; sits next to the enemy's Rigidbody2D. TakeDamage lowers health, pushes the
-/// enemy along the knockback and scores for the hit; at 0 health the enemy scores a kill and is
-/// destroyed. Subclasses override onDeath for their own effects.
+/// Base of every enemy; sits on layer "Enemy" next to the enemy's Rigidbody2D and collider. It walks
+/// at moveSpeed toward its target (PlayerManager.DecoyHandle while there is one, else the player)
+/// when the target is on its floor within sightRange, and hurts the player it touches, except
+/// during the player's dash or the rebound after it. TakeDamage lowers health and pushes the enemy
+/// along the knockback (further, with a Line of Fire box that hits other enemies, with that perk);
+/// at 0 health the enemy dies: a poof, the Bomb Punch explosion and Pickpocket coins with those
+/// perks, then it is destroyed. The dash hitbox does the scoring.
 /// </summary>
 public class BBaseEnemyAgent : MonoBehaviour
 {
+    private const float knockbackTime = 0.3f;
+
     [SerializeField] protected int health = 1;
+    [SerializeField] private float moveSpeed;
+    [SerializeField] protected float sightRange = 6f;
+    [SerializeField] private int contactDamage = 1;
 
     protected Rigidbody2D rb;
+    private float knockbackLeft;
 
     public int Health
     {
@@ -22,9 +32,56 @@ public class BBaseEnemyAgent : MonoBehaviour
         get { return health <= 0; }
     }
 
+    /// <summary>
+    /// The decoy while one is out, else the player (null when there is neither).
+    /// </summary>
+    protected Transform target
+    {
+        get
+        {
+            GameObject decoy = PlayerManager.DecoyHandle;
+            if (decoy != null && decoy.activeInHierarchy)
+            {
+                return decoy.transform;
+            }
+
+            return PlayerManager.PlayerHandle != null ? PlayerManager.PlayerHandle.transform : null;
+        }
+    }
+
     protected virtual void Awake()
     {
         rb = GetComponent<Rigidbody2D>();
+    }
+
+    protected virtual void FixedUpdate()
+    {
+        if (knockbackLeft > 0f)
+        {
+            knockbackLeft -= Time.fixedDeltaTime;
+            return;
+        }
+
+        Transform aim = target;
+        float dx = aim != null ? aim.position.x - transform.position.x : 0f;
+        bool chase = aim != null && Mathf.Abs(aim.position.y - transform.position.y) < 1f && Mathf.Abs(dx) < sightRange && Mathf.Abs(dx) > 0.1f;
+        rb.velocity = new Vector2(chase ? Mathf.Sign(dx) * moveSpeed : 0f, rb.velocity.y);
+    }
+
+    private void OnCollisionEnter2D(Collision2D _collision)
+    {
+        OnCollisionStay2D(_collision);
+    }
+
+    private void OnCollisionStay2D(Collision2D _collision)
+    {
+        BPlayerAgent player = _collision.gameObject.GetComponentInParent<BPlayerAgent>();
+        if (player == null || IsDead || BDashDamage.InDash || BCharacterMove.InRebound)
+        {
+            return;
+        }
+
+        player.TakeDamage(contactDamage, new Vector2(Mathf.Sign(player.transform.position.x - transform.position.x), 0.5f));
     }
 
     public virtual void TakeDamage(int _damage, Vector2 _knockback)
@@ -36,22 +93,33 @@ public class BBaseEnemyAgent : MonoBehaviour
 
         health = System.Math.Max(0, health - _damage);
 
-        if (rb != null)
+        bool lineOfFire = PlayerManager.IsPerkEquipped(Perk.LineOfFire);
+        rb.velocity = lineOfFire ? _knockback * 1.5f : _knockback;
+        knockbackLeft = knockbackTime;
+        if (lineOfFire)
         {
-            rb.velocity = _knockback;
+            BLineOfFireBox.Launch(this, knockbackTime);
         }
-
-        PlayerManager.IncreaseScoreForEnemyDamage();
 
         if (IsDead)
         {
-            PlayerManager.IncreaseScoreForEnemyKill();
             onDeath();
         }
     }
 
     protected virtual void onDeath()
     {
+        BEffectsPool.CreateSpineEffect(BEffectsPool.Instance.poofPool, transform.position);
+        if (PlayerManager.IsPerkEquipped(Perk.BombPunch))
+        {
+            BEffectsPool.MakeExplosion(this);
+        }
+
+        if (PlayerManager.IsPerkEquipped(Perk.Pickpocket) && Random.value < 0.3f)
+        {
+            BEffectsPool.DropCoinsAtLocation(transform.position, 1);
+        }
+
         Destroy(gameObject);
     }
 }

@@ -8,7 +8,7 @@ public class BBlackOverlayForAds : MonoBehaviour
     
     private void Start()
     {
-        Instance = null;
+        Instance = this;
     }
 
     private void OnDestroy()

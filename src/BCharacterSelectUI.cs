@@ -452,7 +452,7 @@ public class BCharacterSelectUI : MonoBehaviour
         {
             specialOfferSticker.DOScale(0.0f, 0.30f).SetEase(Ease.InBack).OnComplete(() =>
             {
-                specialOfferSticker.gameObject.SetActive(true);
+                specialOfferSticker.gameObject.SetActive(false);
             });
         }
     }

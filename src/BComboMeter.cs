@@ -132,7 +132,7 @@ public class BComboMeter : MonoBehaviour{
 					PlayerManager.PlayerHandle.StopInvulnerable( );
 				}
 				BAudioManager.Instance.CreateAndPlayAudio (comboEndSound);
-				BAudioManager.Instance.StopMusic ();
+				BAudioManager.Instance.StopMusic (1f, 1);
 				BAudioManager.Instance.TogglePauseMusic (false);
 				stopPulseTween();
 				slider.transform.localScale = Vector3.one;
@@ -159,7 +159,7 @@ public class BComboMeter : MonoBehaviour{
 		}
 		BAudioManager.Instance.CreateAndPlayAudio (instance.comboStartSound);
 		BAudioManager.Instance.TogglePauseMusic (true);
-		BAudioManager.Instance.PlayMusic (comboMusic, null, 0);
+		BAudioManager.Instance.PlayMusic (comboMusic, null, 0, 1f, 1);
 		instance.startPulseTween ();
 	}
 
@@ -198,9 +198,8 @@ public class BComboMeter : MonoBehaviour{
 	}
 
 	private IEnumerator pauseComboDecrease () {
-		if (!Mathf.Approximately (0, 0)) {
-			yield return new WaitForSeconds (0);
-		}
+		// Always yields, so the routine outlives StartCoroutine and is not left set once done.
+		yield return new WaitForSeconds (0);
 		pauseDecreaseRoutine = null;
 	}
 

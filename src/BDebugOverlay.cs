@@ -1,12 +1,13 @@
 // BDebugOverlay: debug menu overlay and its cheat flags.
 using DG.Tweening;
+using TMPro;
 using UnityEngine;
 
 /// <summary>
 /// Debug menu, opened from the pause overlay and the options overlay. Like the other overlays it
 /// registers itself in Awake and starts hidden. Its static flags are read by other code:
 /// HideSDKLogs silences the ad SDK log and ForceFreeGiftOnNextDeath makes the next results screen
-/// offer the free gift.
+/// offer the free gift. Its two buttons switch the flags; the text shows them.
 /// </summary>
 public class BDebugOverlay : BBaseOverlay
 {
@@ -15,13 +16,11 @@ public class BDebugOverlay : BBaseOverlay
     public static bool HideSDKLogs;
     public static bool ForceFreeGiftOnNextDeath;
 
-    /// <summary>
-    /// True when the overlay was opened from gameplay (pause) rather than from the options.
-    /// </summary>
-    public bool OpenedFromGameplay { get; private set; }
+    [SerializeField] private TextMeshProUGUI flagsText;
 
     /// <summary>
-    /// Shows the overlay. Does nothing when the current scene has none.
+    /// Shows the overlay (true from the pause overlay, false from the options; both open the same
+    /// menu). Does nothing when the current scene has none.
     /// </summary>
     public static void LaunchDebug(bool _fromGameplay)
     {
@@ -30,7 +29,7 @@ public class BDebugOverlay : BBaseOverlay
             return;
         }
 
-        Instance.OpenedFromGameplay = _fromGameplay;
+        Instance.updateFlagsText();
 
         if (!Instance.gameObject.activeSelf)
         {
@@ -67,6 +66,23 @@ public class BDebugOverlay : BBaseOverlay
         {
             Instance = null;
         }
+    }
+
+    public void ToggleFreeGift()
+    {
+        ForceFreeGiftOnNextDeath = !ForceFreeGiftOnNextDeath;
+        updateFlagsText();
+    }
+
+    public void ToggleSDKLogs()
+    {
+        HideSDKLogs = !HideSDKLogs;
+        updateFlagsText();
+    }
+
+    private void updateFlagsText()
+    {
+        flagsText.text = "Free gift on next death: " + (ForceFreeGiftOnNextDeath ? "On" : "Off") + "\nHide SDK logs: " + (HideSDKLogs ? "On" : "Off");
     }
 
     /// <summary>

@@ -3,14 +3,12 @@ using UnityEngine;
 
 /// <summary>
 /// Facing state of the player. Facing is the sign of the object's x scale: positive faces right,
-/// negative faces left. Turning flips the scale, which mirrors the art and the child hitboxes.
+/// negative faces left. Turning flips the scale, which mirrors the art and the child hitboxes, and
+/// sets the Animator's "Turn" trigger, which plays the turn (BCharacterMove holds the run during it).
 /// </summary>
 public class BDirectionFace : MonoBehaviour
 {
-    /// <summary>
-    /// Set when the facing changes; cleared by ResetTurningFlag (on revive).
-    /// </summary>
-    private bool turning;
+    private Animator am;
 
     public bool FacingRight
     {
@@ -25,6 +23,11 @@ public class BDirectionFace : MonoBehaviour
         get { return FacingRight ? 1 : -1; }
     }
 
+    private void Awake()
+    {
+        am = GetComponentInChildren<Animator>();
+    }
+
     public void SetFaceLeft()
     {
         setFacing(-1f);
@@ -35,9 +38,12 @@ public class BDirectionFace : MonoBehaviour
         setFacing(1f);
     }
 
+    /// <summary>
+    /// Drops a turn not yet played (on revive).
+    /// </summary>
     public void ResetTurningFlag()
     {
-        turning = false;
+        am.ResetTrigger("Turn");
     }
 
     private void setFacing(float _sign)
@@ -46,7 +52,7 @@ public class BDirectionFace : MonoBehaviour
         float newX = Mathf.Abs(scale.x) * _sign;
         if (!Mathf.Approximately(newX, scale.x))
         {
-            turning = true;
+            am.SetTrigger("Turn");
         }
 
         scale.x = newX;

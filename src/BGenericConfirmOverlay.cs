@@ -93,7 +93,8 @@ public class BGenericConfirmOverlay : BBaseOverlay
     
     public static bool SpawnErrorNoticeOverlay(string _header, string _body, Action _onClose = null)
     {
-        bool success = SpawnConfirm(_header, _body, _onClose);
+        // Only cancel stays shown, so the close action goes with it.
+        bool success = SpawnConfirm(_header, _body, null, _onClose);
         if (success)
         {
             Instance.confirm.gameObject.SetActive(false);

@@ -50,6 +50,7 @@ public class BLevelEndOverlay : BBaseOverlay
 
     private static void setInteractableToEquipPerk(Button _btn, Perk _perk)
     {
+        _btn.gameObject.SetActive(true);
         _btn.interactable = true;
         ShopItem perkInfo = ShopItemInventory.PerkItems[_perk.GetIndex()];
 
@@ -149,6 +150,8 @@ public class BLevelEndOverlay : BBaseOverlay
         // Slot layout keeps choices symmetric: one perk uses the middle slot, two use the outer
         // slots.
         currentPerks = PlayerManager.GetPerkChoices();
+        hasPerksGroup.SetActive(true);
+        noPerksGroup.SetActive(false);
 
         //Zero choices
         if (currentPerks.Length == 0)
@@ -267,8 +270,7 @@ public class BLevelEndOverlay : BBaseOverlay
         if (unusedPerksAtStart > 0)
             StartCoroutine(animatePieces(false));
 
-        // Returns null, so callers chaining OnComplete on it would throw.
-        return null;
+        return bg.DOColor(Color.clear, tweenTime).SetUpdate(true);
     }
 
     public void Reroll()

@@ -6,8 +6,9 @@ using UnityEngine;
 /// PlayerManager.PlayerHandle and sets the run's base and acquired stats for the active character.
 /// Max health is the character's base health pips plus the bought ones; health carries over
 /// between stages through PlayerManager.PlayerHealthProxy. Every change of health is reported
-/// through HandlePlayerHealthChange. Taking damage gives a short invulnerability; death opens the
-/// results.
+/// through HandlePlayerHealthChange. Taking damage stops the game for a moment (hit-stop) and gives
+/// a short invulnerability. The last heart is saved once per run by Halo, or turned into Final
+/// Burn's combo. Death offers the revive ad when AdManager's counters allow, else opens the results.
 /// </summary>
 public class BPlayerAgent : MonoBehaviour
 {
@@ -21,6 +22,9 @@ public class BPlayerAgent : MonoBehaviour
     private const float knockbackForce = 7f;
     private const float knockbackTime = 0.25f;
     private const float instantKillLaunchSpeed = 10f;
+    private const float hitStopTime = 0.1f;
+    private const float haloInvulnerableTime = 3f;
+    private const int haloHearts = 2;
 
     public static OnHealthChange HandlePlayerHealthChange;
     public static bool InFinalBurn;
@@ -48,12 +52,12 @@ public class BPlayerAgent : MonoBehaviour
     }
 
     /// <summary>
-    /// Bonus added to the run speeds. BCharacterMove reads it once in its Awake. No speed bonus is
-    /// applied yet.
+    /// Bonus added to the run speeds: half a unit per speed pip (base and bought) above two.
+    /// BCharacterMove reads it once in its Awake, after this component's Awake set the stats.
     /// </summary>
     public float Speed
     {
-        get { return 0f; }
+        get { return 0.5f * (PlayerManager.CurrentBaseStat.Speed + PlayerManager.CurrentAcquiredStat.Speed - 2); }
     }
 
     /// <summary>
@@ -91,6 +95,11 @@ public class BPlayerAgent : MonoBehaviour
         {
             InitShield();
         }
+    }
+
+    private void Start()
+    {
+        BCharacterMove.CheckIfControlledFallPerk();
     }
 
     private void Update()
@@ -133,20 +142,36 @@ public class BPlayerAgent : MonoBehaviour
         }
 
         setHealth(Health - _damage);
+        BGameplaySleep.Instance.Sleep(hitStopTime);
 
         if (GetComponent<BCharacterMove>() != null)
         {
             BCharacterMove.InterruptReboundOnDamage();
         }
 
-        if (Health <= 0)
+        applyKnockback(_knockback);
+        if (Health > 0)
+        {
+            MakePlayerInvulnerableTimed(true);
+        }
+        else if (PlayerManager.IsPerkEquipped(Perk.Halo) && !DoneHaloOnce)
+        {
+            DoneHaloOnce = true;
+            setHealth(haloHearts);
+            invulnerableTimeLeft = haloInvulnerableTime;
+        }
+        else if (PlayerManager.IsPerkEquipped(Perk.FinalBurn) && !DoneFinalBurnOnce)
+        {
+            // Invulnerable in combo mode until the meter drains; BComboMeter then kills the player.
+            DoneFinalBurnOnce = true;
+            InFinalBurn = true;
+            MakePlayerInvulnerable();
+            BComboMeter.InstaFillCombo();
+        }
+        else
         {
             die();
-            return;
         }
-
-        applyKnockback(_knockback);
-        MakePlayerInvulnerableTimed(true);
     }
 
     /// <summary>
@@ -238,16 +263,27 @@ public class BPlayerAgent : MonoBehaviour
     }
 
     /// <summary>
-    /// What happens once the player has died; the results overlay opens.
+    /// What happens once the player has died: at most once a run, when the deaths counted down by
+    /// AdManager reach an opportunity, the revive ad is offered; otherwise the results open.
     /// </summary>
     protected virtual void onDeath()
     {
-        BResultsOverlay.InitResults();
+        if (AdManager.HasSeenReviveThisRound || AdManager.DecrementRoundsSinceLastReviveOpportunity() > 0
+            || !BGenericConfirmOverlay.SpawnConfirm("Revive?", "Watch an ad to come back with full hearts?", "Revive",
+                () => AdManager.PlayAdForType(AdManager.CFAdType.Revive), BResultsOverlay.InitResults))
+        {
+            BResultsOverlay.InitResults();
+            return;
+        }
+
+        AdManager.HasSeenReviveThisRound = true;
+        AdManager.Instance.HasSeenReviveOnce = true;
     }
 
     private void die()
     {
         IsDead = true;
+        InFinalBurn = false;
         StopInvulnerable();
         knockbackTimeLeft = 0f;
         onDeath();

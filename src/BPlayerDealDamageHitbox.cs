@@ -1,13 +1,96 @@
 // BPlayerDealDamageHitbox: the player's dash hitbox (a child of the player).
+using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 
 /// <summary>
-/// Hitbox the player deals damage with while dashing. BCharacterMove hands it the running dash
-/// tween (with the Tipper perk) so damage can scale with the dash's progress, and clears it after
-/// the cooldown.
+/// Hitbox the player deals damage with while dashing (a trigger in the player's children). Each
+/// enemy it touches during a dash is hit once: it takes the player's strength (plus one with the
+/// Hammer) as damage and a knockback along the facing, the hit and a kill score, the first hit of
+/// a dash (every hit with Multi-Hit) fills the combo meter, and BCharacterMove is told to stop the
+/// dash (onDashHitEnemy). Touching solid level geometry tells it onDashHitWall. BCharacterMove
+/// hands it the running dash tween (with the Tipper perk) so damage grows with the dash's progress
+/// past its first quarter, and clears it after the cooldown.
 /// </summary>
 public class BPlayerDealDamageHitbox : MonoBehaviour
 {
+    private static readonly Vector2 knockback = new Vector2(8f, 4f);
+
+    private readonly List<BBaseEnemyAgent> hitThisDash = new List<BBaseEnemyAgent>();
+
     public Tween DashTween { get; set; }
+
+    /// <summary>
+    /// Broadcast by BCharacterMove when a dash starts.
+    /// </summary>
+    private void onDashStarted()
+    {
+        hitThisDash.Clear();
+    }
+
+    private void OnTriggerEnter2D(Collider2D _other)
+    {
+        hit(_other);
+    }
+
+    private void OnTriggerStay2D(Collider2D _other)
+    {
+        hit(_other);
+    }
+
+    private void hit(Collider2D _other)
+    {
+        if (!BDashDamage.InDash)
+        {
+            return;
+        }
+
+        BBaseEnemyAgent enemy = _other.GetComponentInParent<BBaseEnemyAgent>();
+        if (enemy == null)
+        {
+            if (!_other.isTrigger && _other.attachedRigidbody == null)
+            {
+                SendMessageUpwards("onDashHitWall");
+            }
+            return;
+        }
+
+        if (enemy.IsDead || hitThisDash.Contains(enemy))
+        {
+            return;
+        }
+
+        hitThisDash.Add(enemy);
+        float facing = Mathf.Sign(transform.lossyScale.x);
+        enemy.TakeDamage(damage(), new Vector2(knockback.x * facing, knockback.y));
+        PlayerManager.IncreaseScoreForEnemyDamage();
+        if (enemy.IsDead)
+        {
+            PlayerManager.IncreaseScoreForEnemyKill();
+        }
+
+        if (hitThisDash.Count == 1 || PlayerManager.IsPerkEquipped(Perk.MultiHit))
+        {
+            BComboMeter.IncrementComboMeter(1f);
+        }
+
+        BEffectsPool.CreateRandomHitSpineEffect(_other.bounds.center);
+        SendMessageUpwards("onDashHitEnemy");
+    }
+
+    private int damage()
+    {
+        float strength = PlayerManager.CurrentBaseStat.Strength + PlayerManager.CurrentAcquiredStat.Strength;
+        if (PlayerManager.CanUseGear(Gear.Hammer))
+        {
+            strength++;
+        }
+
+        if (DashTween != null)
+        {
+            strength *= 1f + Mathf.Max(0f, DashTween.ElapsedPercentage() - 0.25f);
+        }
+
+        return Mathf.RoundToInt(strength);
+    }
 }

@@ -108,11 +108,17 @@ public class BScreenFade : MonoBehaviour
         {
             if (GetComponent<Canvas>() == null)
             {
-                gameObject.AddComponent<Canvas>();
+                // Drawn over every other canvas.
+                gameObject.AddComponent<Canvas>().sortingOrder = short.MaxValue;
             }
 
+            // Stretched over the whole screen.
             GameObject imageObject = new GameObject("FadeImage");
             imageObject.transform.SetParent(transform, false);
+            RectTransform rect = imageObject.AddComponent<RectTransform>();
+            rect.anchorMin = Vector2.zero;
+            rect.anchorMax = Vector2.one;
+            rect.sizeDelta = Vector2.zero;
             fadeImage = imageObject.AddComponent<Image>();
             setAlpha(0f);
         }

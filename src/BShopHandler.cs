@@ -269,9 +269,9 @@ public class BShopHandler : MonoBehaviour
     public void PurchaseAction()
     {
         BBaseUI.PlayUISfx(CFUISfx.ButtonForward);
-        // Outfits, hats and gear use index + 1 in their enums, while perks use the raw index; the
-        // lists must stay aligned with those enums. The cost check guards against an empty list,
-        // but the next line indexes anyway.
+        // Outfits and gear use index + 1 in their enums and perks the raw index (the lists must
+        // stay aligned with those enums); hats take the item's own value. The cost check guards
+        // against an empty list, but the next line indexes anyway.
         uint cost = (uint)(currentShopItem.Length > 0 ? currentShopItem[currentItemIndex].Cost : 0);
         IPShopItem asIPItem = currentShopItem[currentItemIndex] as IPShopItem;
 		if (asIPItem != null && BDynamicContentManager.CMSInfo.IsIPFeatured(asIPItem.IP))
@@ -341,7 +341,7 @@ public class BShopHandler : MonoBehaviour
         }
         else if (CurrentTab == ShopTab.Hat)
         {
-	        Hat hat = Utilities.GetEnum<Hat>(currentItemIndex + 1);
+	        Hat hat = (Hat)currentShopItem[currentItemIndex].MetaData;
 	        if (PlayerManager.IsHatUnlocked(hat))
 	        {
 		        if (PlayerManager.IsHatEquipped(hat))
@@ -780,7 +780,7 @@ public class BShopHandler : MonoBehaviour
 
             // Item images stay in colour when owned or affordable, for every gear item, and for
             // the two pack items. Only the rest are shown in black and white at half opacity.
-            if (showAsFree || PlayerManager.CoinCount >= cost || currentShopItem == gearShopItems || item.IAPID == "com.miteza.partydash.hatpack" || item.IAPID == "com.miteza.partydash.alloutfits")
+            if (showAsFree || PlayerManager.CoinCount >= cost || currentShopItem == gearShopItems || item.IAPID == ShopItemInventory.HatPackID || item.IAPID == ShopItemInventory.AllOutfitsID)
             {
                 itemImage.material = null;
                 itemImage.DOFade(1f, 0f).Kill(complete: true);
@@ -849,7 +849,7 @@ public class BShopHandler : MonoBehaviour
         }
         else if (CurrentTab == ShopTab.Hat)
         {
-	        Hat hat = Utilities.GetEnum<Hat>(currentItemIndex + 1);
+	        Hat hat = (Hat)currentShopItem[currentItemIndex].MetaData;
 	        if (PlayerManager.IsHatUnlocked(hat))
 	        {
 		        showPrice = false;
@@ -907,7 +907,7 @@ public class BShopHandler : MonoBehaviour
 			{
 				fixItCostText.text = $"Fix it!     {cost}";
 			}
-			else if (asIPItem != null && asIPItem.IAPID == "com.miteza.partydash.alloutfits")
+			else if (asIPItem != null && asIPItem.IAPID == ShopItemInventory.AllOutfitsID)
 			{
 				costText.text = "Buy!";
 				coinImage.enabled = false;

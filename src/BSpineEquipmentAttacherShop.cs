@@ -1,12 +1,11 @@
-// BSpineEquipmentAttacherShop: applies equipment to a character preview in the shop.
+// BSpineEquipmentAttacherShop: dresses a character preview in the shop with the equipped outfit and hat.
 using UnityEngine;
 
 /// <summary>
-/// Shop version of BSpineEquipmentAttacher for one character's preview figure. While enabled it
-/// listens to PlayerManager.HandleEquipmentChange and, on each change, records the equipped hat,
-/// gear and this character's outfit as the ones shown. HasEquippedAtLeastOnce stays false until
-/// that has happened once; BCharacterSelectUI raises the event for a figure shown for the first
-/// time.
+/// Sits on one character's preview figure in the shop. While enabled it listens to
+/// PlayerManager.HandleEquipmentChange and on each change takes this character's equipped outfit and
+/// the equipped hat as the ones shown. HasEquippedAtLeastOnce stays false until that has happened
+/// once; BCharacterSelectUI raises the event for a figure shown for the first time.
 /// </summary>
 public class BSpineEquipmentAttacherShop : MonoBehaviour
 {
@@ -14,7 +13,6 @@ public class BSpineEquipmentAttacherShop : MonoBehaviour
 
     public bool HasEquippedAtLeastOnce { get; private set; }
     public Hat AttachedHat { get; private set; }
-    public Gear AttachedGear { get; private set; }
     public int AttachedSkin { get; private set; }
 
     private void OnEnable()
@@ -30,7 +28,6 @@ public class BSpineEquipmentAttacherShop : MonoBehaviour
     private void onEquipmentChange()
     {
         AttachedHat = PlayerManager.CurrentEquippedHat();
-        AttachedGear = PlayerManager.CurrentEquippedGear();
         AttachedSkin = PlayerManager.CurrentEquippedSkin(character);
         HasEquippedAtLeastOnce = true;
     }

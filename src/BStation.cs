@@ -3,7 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// Station in a secret room. All three room kinds share one prefab; SecretRoomManager calls
-/// SetType after spawning it to say which reward the station gives.
+/// SetType after spawning it to say which reward the station gives. The first touch of the player
+/// plays the station's ad (AdManager.PlayAdForType), whose reward AdManager grants: a heart, a
+/// gift or a perk choice.
 /// </summary>
 public class BStation : MonoBehaviour
 {
@@ -16,6 +18,8 @@ public class BStation : MonoBehaviour
 
     [SerializeField] private StationType type;
 
+    private bool used;
+
     public StationType Type
     {
         get { return type; }
@@ -24,5 +28,16 @@ public class BStation : MonoBehaviour
     public void SetType(StationType _type)
     {
         type = _type;
+    }
+
+    private void OnTriggerEnter2D(Collider2D _other)
+    {
+        if (used || _other.GetComponentInParent<BPlayerAgent>() == null)
+        {
+            return;
+        }
+
+        used = true;
+        AdManager.PlayAdForType(type == StationType.Heal ? AdManager.CFAdType.HealStation : type == StationType.Earn ? AdManager.CFAdType.EarnStation : AdManager.CFAdType.PerkStation);
     }
 }

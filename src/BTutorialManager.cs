@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Tutorial flow. InTutorial is saved (true in a new save) and changes the pause menu's restart and
 /// quit prompts. The tutorial counts the floors the player drops through; the count starts from
-/// tutorialFloors when this component wakes.
+/// tutorialFloors when this component wakes, and the tutorial is over (and saved so) when it runs out.
 /// </summary>
 public class BTutorialManager : MonoBehaviour
 {
@@ -22,9 +22,10 @@ public class BTutorialManager : MonoBehaviour
     /// </summary>
     public static void DecrementFloorCount()
     {
-        if (FloorsRemaining > 0)
+        if (FloorsRemaining > 0 && --FloorsRemaining == 0)
         {
-            FloorsRemaining--;
+            InTutorial = false;
+            SaveLoadManager.Save();
         }
     }
 

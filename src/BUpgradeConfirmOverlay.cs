@@ -85,7 +85,7 @@ public class BUpgradeConfirmOverlay : BBaseOverlay
         Instance.body.text = _body;
         Instance.buttonText.text = _buttonText;
 
-		Instance.iapConfirm.GetComponentInChildren<TextMeshProUGUI>().text = _iapButtonText;
+		Instance.iapConfirm.GetComponentInChildren<TextMeshProUGUI>(true).text = _iapButtonText;
 		
         float coinImageNewPos = -93;
 
@@ -193,7 +193,7 @@ public class BUpgradeConfirmOverlay : BBaseOverlay
             {
 				string itemType = "";
 
-                // Every currency except Gold is paid as a stat point, including Free.
+                // Gold is paid in coins and Stat with a stat point; Free costs nothing.
                 if (_currency == CurrencyType.Gold)
                 {
 					PlayerManager.CoinCount -= _cost;
@@ -205,7 +205,7 @@ public class BUpgradeConfirmOverlay : BBaseOverlay
 					
 					itemType = "gold";
                 }
-                else
+                else if (_currency == CurrencyType.Stat)
                 {
 					BCharacterSelectUI.CurrentAcquiredStat.SpendPoint();
 

@@ -400,8 +400,7 @@ public static class Generator {
         int amountInt = Mathf.RoundToInt(_amount);
         LinkedListNode<Vector2> currNode = _emptySpots.First;
         int addCount = 0;
-        // The last node is never tested, so a single-spot list adds nothing.
-        while ( currNode != _emptySpots.Last ) {
+        while ( currNode != null && amountInt > 0 ) {
             // The next node is taken before removal, because removing a node detaches it from the
             // list.
             LinkedListNode<Vector2> nextNode = currNode.Next;

@@ -1,5 +1,5 @@
 // The hats (game enum). None is value 0 (unlocked by default, "unequip"); the rest follow
-// ShopItemInventory.HatItems, because the shop maps list index i to GetEnum<Hat>(i + 1).
+// ShopItemInventory.HatItems, because the shop drops content-locked hats from it by enum position.
 
 /// <summary>
 /// Hats in shop order. Names are also the CMS "lockedHats" keys.

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 ///   B+4  .. B+9   other solid ground tiles (edges, corners, fill); FloorIDs = B+0 .. B+9
 ///   B+10 .. B+12  spike tiles, B+13 the spike-run end cap
 ///   B+20 .. B+23  dressing placed above solid rows, B+24 .. B+27 dressing hanging below (dressing layer)
-///   B+30 secret room transporter, B+31 turret, B+32 breakable, B+33 switch
+///   B+30 secret room transporter, B+31 turret, B+32 breakable, B+33 switch, B+34 coin
 ///   B+40 + (int)EnemyType  enemy spawn tiles (B+40 KaratePigeon .. B+45 Bughead)
 /// Generator.EmptyID (-1) is the empty cell.
 /// </summary>
@@ -30,6 +30,7 @@ public class TileIDSet
     public const int TurretOffset = 31;
     public const int BreakableOffset = 32;
     public const int SwitchOffset = 33;
+    public const int CoinOffset = 34;
     public const int EnemyStart = 40;
 
     public static readonly TileIDSet Vegas = new TileIDSet(0 * IDsPerEnvironment);
@@ -46,6 +47,7 @@ public class TileIDSet
     public readonly int TurretID;
     public readonly int BreakableID;
     public readonly int SwitchID;
+    public readonly int CoinID;
     public readonly Dictionary<EnemyType, int> EnemyIDMapping;
 
     /// <summary>
@@ -70,6 +72,7 @@ public class TileIDSet
         TurretID = _baseId + TurretOffset;
         BreakableID = _baseId + BreakableOffset;
         SwitchID = _baseId + SwitchOffset;
+        CoinID = _baseId + CoinOffset;
 
         EnemyIDMapping = new Dictionary<EnemyType, int>();
         foreach (EnemyType enemy in Utilities.GetValues<EnemyType>())

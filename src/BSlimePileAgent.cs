@@ -1,0 +1,27 @@
+// BSlimePileAgent: the slime pile enemy, which throws slime at its target.
+using UnityEngine;
+
+/// <summary>
+/// The SlimePile enemy. Besides what every enemy does, it throws a slime blob
+/// (BEffectsPool.CreateSlimeProjectile) at its target every throwInterval seconds while the target
+/// is within sightRange.
+/// </summary>
+public class BSlimePileAgent : BBaseEnemyAgent
+{
+    [SerializeField] private float throwInterval = 2f;
+
+    private float cooldown;
+
+    protected override void FixedUpdate()
+    {
+        base.FixedUpdate();
+
+        cooldown -= Time.fixedDeltaTime;
+        Transform aim = target;
+        if (cooldown <= 0f && aim != null && Vector3.Distance(aim.position, transform.position) < sightRange)
+        {
+            cooldown = throwInterval;
+            BEffectsPool.CreateSlimeProjectile(transform.position, aim.position);
+        }
+    }
+}
