@@ -3,8 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// Moves the gameplay camera down. While DoCreep is set it scrolls down at creepSpeed (scaled by
-/// the difficulty's camera speed modifier) once the player has landed from the stage's opening fall; while DoFollow is set it also moves down to keep a
-/// falling player no more than followDistance below its centre. It never moves up by itself.
+/// the difficulty's camera speed modifier) once the player has landed from the stage's opening
+/// fall; while DoFollow is set it also moves down to keep a falling player no more than
+/// followDistance below its centre. It never moves up by itself.
 /// Moves are relative, so a camera shake on the same object still works.
 /// </summary>
 public class BCameraCreepAndFollow : MonoBehaviour

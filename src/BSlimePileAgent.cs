@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// The SlimePile enemy. Besides what every enemy does, it throws a slime blob
 /// (BEffectsPool.CreateSlimeProjectile) at its target every throwInterval seconds while the target
-/// is within sightRange.
+/// is on its floor within sightRange.
 /// </summary>
 public class BSlimePileAgent : BBaseEnemyAgent
 {
@@ -18,7 +18,7 @@ public class BSlimePileAgent : BBaseEnemyAgent
 
         cooldown -= Time.fixedDeltaTime;
         Transform aim = target;
-        if (cooldown <= 0f && aim != null && Vector3.Distance(aim.position, transform.position) < sightRange)
+        if (cooldown <= 0f && aim != null && Mathf.Abs(aim.position.y - transform.position.y) < 1f && Mathf.Abs(aim.position.x - transform.position.x) < sightRange)
         {
             cooldown = throwInterval;
             BEffectsPool.CreateSlimeProjectile(transform.position, aim.position);

@@ -8,57 +8,19 @@ using Xunit;
 /// The player's jobs in the Gameplay scene: run, turn, dash, score and combo, hearts, death with the
 /// revive offer or the results, pause, and the rewards at the results.
 /// </summary>
-public class PlayerTests
+public class PlayerTests : System.IDisposable
 {
+    /// <summary>
+    /// Takes off the perks a run left equipped (they outlive the scene).
+    /// </summary>
+    public void Dispose()
+    {
+        PlayerManager.Reset();
+    }
+
     private static BPlayerAgent player
     {
         get { return PlayerManager.PlayerHandle; }
-    }
-
-    /// <summary>
-    /// A new save and a run of the Gameplay scene, the player standing on a floor between two walls.
-    /// </summary>
-    private static void play(bool _tutorial = true)
-    {
-        TestGame.Fresh();
-        SaveLoadManager.Load();
-        PlayerManager.Reset();
-        EnvironmentManager.Reset();
-        BTutorialManager.InTutorial = _tutorial;
-        HostGame.Register();
-        SceneManager.LoadScene("Gameplay");
-        Engine.Frame();
-        typeof(BLevelGenerator).GetProperty("LevelLoaded").SetValue(null, true);
-        block(-20, -1, 20, 0);
-        block(-7, 0, -6, 6);
-        block(6, 0, 7, 6);
-        HostGame.Wait(0.5f);
-    }
-
-    private static void block(float _x0, float _y0, float _x1, float _y1)
-    {
-        BoxCollider2D box = Build.Add<BoxCollider2D>("Block");
-        box.transform.position = new Vector3((_x0 + _x1) / 2, (_y0 + _y1) / 2);
-        box.size = new Vector2(_x1 - _x0, _y1 - _y0);
-        Vector3[] c = { new Vector3(_x0, _y0), new Vector3(_x0, _y1), new Vector3(_x1, _y1), new Vector3(_x1, _y0) };
-        for (int i = 0; i < 4; i++)
-        {
-            BLevelGenerator.EnvLines.Add(new LineSegment(c[i], c[(i + 1) % 4]));
-        }
-    }
-
-    private static BBaseEnemyAgent enemy(float _x, int _health)
-    {
-        GameObject go = Build.Go("Enemy");
-        go.layer = LayerMask.NameToLayer("Enemy");
-        go.transform.position = new Vector3(_x, 0);
-        go.AddComponent<Rigidbody2D>();
-        BoxCollider2D box = go.AddComponent<BoxCollider2D>();
-        box.size = new Vector2(0.8f, 0.8f);
-        box.offset = new Vector2(0, 0.4f);
-        BBaseEnemyAgent agent = go.AddComponent<BBaseEnemyAgent>();
-        Build.Set(agent, "health", _health);
-        return agent;
     }
 
     private static float x
@@ -66,15 +28,65 @@ public class PlayerTests
         get { return player.transform.position.x; }
     }
 
+    /// <summary>
+    /// A new save and a run of the Gameplay scene, the player landed on the stage's top chunk (the
+    /// start chunk: a floor from x -7 to 5 at y -4 between walls, its gap on the right; or the
+    /// tutorial chunk named).
+    /// </summary>
+    private static void play(string _tutorial = null, bool _inTutorial = false)
+    {
+        TestGame.Fresh();
+        SaveLoadManager.Load();
+        PlayerManager.Reset();
+        EnvironmentManager.Reset();
+        BTutorialManager.InTutorial = _inTutorial;
+        foreach (System.Reflection.FieldInfo done in typeof(TutorialChunkData).GetFields().Where(f => f.FieldType == typeof(bool)))
+        {
+            done.SetValue(TutorialChunkData.Instance, done.Name != "Done" + _tutorial + "Tutorial");
+        }
+
+        Random.InitState(1);
+        HostGame.Register();
+        SceneManager.LoadScene("Gameplay");
+        HostGame.Wait(1.2f);
+    }
+
+    /// <summary>
+    /// One of the stage's own enemies, put on the top chunk's floor at _x.
+    /// </summary>
+    private static BBaseEnemyAgent enemy(EnemyType _type, float _x)
+    {
+        GameObject prefab = Object.FindObjectOfType<tk2dTileMap>().data.tilePrefabs[Generator.CurrentIDSet.EnemyIDMapping[_type]];
+        return Object.Instantiate(prefab, new Vector3(_x, -3.5f, 0f), Quaternion.identity).GetComponent<BBaseEnemyAgent>();
+    }
+
     private static void die()
     {
-        player.DoInstantKill(Vector2.up);
-        HostGame.Wait(0.5f);
+        player.TakeDamage(player.Health, Vector2.zero);
+        HostGame.Wait(0.2f);
+    }
+
+    /// <summary>
+    /// Dies and waits for the results to finish counting up.
+    /// </summary>
+    private static void results()
+    {
+        die();
+        HostGame.Wait(10f);
     }
 
     private static string text(string _name)
     {
-        return Object.FindObjectsOfType<TMPro.TMP_Text>().Single(t => t.gameObject.name == _name).text;
+        return Object.FindObjectsOfType<TMPro.TMP_Text>().Last(t => t.gameObject.name == _name).text;
+    }
+
+    private static void tap(params string[] _buttons)
+    {
+        foreach (string button in _buttons)
+        {
+            Assert.True(HostGame.Tap(button), button);
+            HostGame.Wait(1.5f);
+        }
     }
 
     [Fact]
@@ -82,11 +94,10 @@ public class PlayerTests
     {
         play();
         HostGame.Down("Right");
-        HostGame.Wait(0.5f);
+        HostGame.Wait(0.3f);
         HostGame.Up("Right");
-        HostGame.Wait(0.2f);
-        float stopped = x;
-        Assert.InRange(stopped, 3f, 4.5f);
+        HostGame.Wait(0.1f);
+        Assert.InRange(x, 1f, 3f);
         Assert.Equal(1, player.GetComponent<BDirectionFace>().FacingDirection);
 
         HostGame.Down("Left");
@@ -101,14 +112,14 @@ public class PlayerTests
         HostGame.Down("Dash");
         float nearest = x;
         bool rebounded = false;
-        for (int i = 0; i < 40; i++)
+        for (int i = 0; i < 60; i++)
         {
             Engine.Frame();
             nearest = Mathf.Min(nearest, x);
             rebounded |= BCharacterMove.InRebound;
         }
 
-        Assert.InRange(nearest, -5.6f, -5f);
+        Assert.InRange(nearest, -6.6f, -6f);
         Assert.True(rebounded);
         Assert.False(BCharacterMove.InRebound);
         Assert.True(x > nearest + 0.5f);
@@ -116,10 +127,10 @@ public class PlayerTests
     }
 
     [Fact]
-    public void ADashHitsAnEnemyForScoreAndComboThenReboundsAndAKillScoresMore()
+    public void ADashHurtsAnEnemyForScoreAndComboReboundsAndAKillScoresMore()
     {
         play();
-        BBaseEnemyAgent foe = enemy(2.5f, 3);
+        BBaseEnemyAgent foe = enemy(EnemyType.Bughead, 2.5f);
         HostGame.Down("Dash");
         HostGame.Wait(0.1f);
         Assert.Equal(1, foe.Health);
@@ -127,7 +138,7 @@ public class PlayerTests
         Assert.Equal(20f, PlayerManager.CurrentScore);
         Assert.True(Object.FindObjectOfType<BComboMeter>().GetComponentInChildren<Slider>().value > 0f);
         HostGame.Wait(0.6f);
-        Assert.True(x < 1.5f);
+        Assert.True(x < 1f);
 
         HostGame.Down("Dash");
         HostGame.Wait(0.6f);
@@ -138,41 +149,57 @@ public class PlayerTests
     }
 
     [Fact]
-    public void DroppingAFloorScoresAndEndsTheTutorialAfterItsFloors()
+    public void GearAndPerksTakenMidRunDashWithTheirPooledEffects()
     {
         play();
-        foreach (BoxCollider2D old in Object.FindObjectsOfType<BoxCollider2D>().Where(b => b.name == "Block"))
+        foreach (Perk perk in new[] { Perk.Collateral, Perk.LineOfFire, Perk.BombPunch, Perk.Pickpocket })
         {
-            Object.Destroy(old.gameObject);
+            PlayerManager.EquipPerk(perk);
         }
 
-        BLevelGenerator.EnvLines.Clear();
-        block(-20, -1, 2, 0);
-        block(-20, -6, 20, -5);
+        foreach (Gear gear in new[] { Gear.IceWand, Gear.PaintballGun })
+        {
+            PlayerManager.UnlockGear(gear);
+            BGearAcquiredOverlay.UpdateGear(gear);
+            BBaseEnemyAgent foe = enemy(EnemyType.Robit, x + 2.5f);
+            HostGame.Down("Dash");
+            HostGame.Wait(1.5f);
+            Assert.True(foe == null);
+        }
+
+        Assert.NotNull(BEffectsPool.Instance.bombExplodePool);
+        Assert.NotNull(BEffectsPool.Instance.paintballPool);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void DroppingThroughTheGapScoresAndTheTutorialEndsAfterItsFloors()
+    {
+        play(null, true);
         typeof(BTutorialManager).GetProperty("FloorsRemaining").SetValue(null, 1);
         HostGame.Down("Right");
         HostGame.Wait(1.5f);
         HostGame.Up("Right");
-        HostGame.Wait(0.5f);
+        HostGame.Wait(1f);
 
-        Assert.InRange(player.transform.position.y, -5.1f, -4.9f);
-        Assert.InRange(PlayerManager.CurrentScore, 40f, 50f);
+        Assert.True(player.transform.position.y < -8f);
+        Assert.True(PlayerManager.CurrentScore >= 40f);
         Assert.False(BTutorialManager.InTutorial);
         Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
-    public void TheFullComboMeterDoublesScoreGuardsThePlayerAndPlaysItsMusicBesideTheLevelsThenDrains()
+    public void AFullComboMeterDoublesScoreGuardsThePlayerAndKeepsTheLevelMusicThenDrains()
     {
         play();
         AudioClip levelMusic = Build.Clip("level_music", 60f);
         BAudioManager.Instance.PlayMusic(levelMusic, null, 0f);
-        BComboMeter.InstaFillCombo();
+        PlayerManager.EquipPerk(Perk.InstaCombo);
         HostGame.Wait(0.2f);
         Assert.True(BComboMeter.InCombo);
-        Assert.True(BAudioManager.Instance.GetSongSource(false, 0).isPlaying == false);
-        Assert.Equal("combo_music", BAudioManager.Instance.GetSongSource(false, 1).clip.name);
+        Assert.False(BAudioManager.Instance.GetSongSource(false, 0).isPlaying);
         Assert.Equal(levelMusic, BAudioManager.Instance.GetSongSource(false, 0).clip);
+        Assert.Equal("combo_music", BAudioManager.Instance.GetSongSource(false, 1).clip.name);
 
         player.TakeDamage(1, Vector2.zero);
         Assert.Equal(3, player.Health);
@@ -182,11 +209,238 @@ public class PlayerTests
         HostGame.Wait(12f);
         Assert.False(BComboMeter.InCombo);
         HostGame.Wait(1.5f);
-        Assert.Equal(levelMusic, BAudioManager.Instance.GetSongSource(false, 0).clip);
         Assert.True(BAudioManager.Instance.GetSongSource(false, 0).isPlaying);
         Assert.True(BAudioManager.Instance.GetSongSource(false, 1) == null);
         player.TakeDamage(1, Vector2.zero);
         Assert.Equal(2, player.Health);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void SpikesTakeHeartsTheHudFollowsAndTheLastHeartKills()
+    {
+        play("Spike");
+        Image[] hearts = Object.FindObjectOfType<BHealthUI>().GetComponentsInChildren<Image>();
+        for (int left = 2; left >= 0; left--)
+        {
+            HostGame.Down("Right");
+            for (int i = 0; i < 90 && player.Health > left; i++)
+            {
+                Engine.Frame();
+            }
+
+            HostGame.Up("Right");
+            Assert.Equal(left, player.Health);
+            Assert.Equal(left, hearts.Count(h => h.sprite.name == "heart_full"));
+            HostGame.Wait(1.2f);
+        }
+
+        Assert.Equal(3, hearts.Count(h => h.sprite.name == "heart_empty"));
+        Assert.True(BResultsOverlay.GameOver);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TurretShotsAndEnemiesTakeHearts()
+    {
+        play("Turret");
+        HostGame.Wait(2f);
+        Assert.Equal(2, player.Health);
+        HostGame.Wait(0.5f);
+
+        enemy(EnemyType.KaratePigeon, x + 1.5f);
+        HostGame.Wait(1f);
+        Assert.Equal(1, player.Health);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AHitGivesAMomentOfInvulnerabilityAndAShieldTakesOneHit()
+    {
+        play();
+        PlayerManager.UnlockGear(Gear.Shield);
+        BGearAcquiredOverlay.UpdateGear(Gear.Shield);
+        player.TakeDamage(1, Vector2.left);
+        Assert.Equal(3, player.Health);
+        HostGame.Wait(1.2f);
+        player.TakeDamage(1, Vector2.left);
+        player.TakeDamage(1, Vector2.left);
+        Assert.Equal(2, player.Health);
+        HostGame.Wait(1.2f);
+        player.TakeDamage(1, Vector2.left);
+        Assert.Equal(1, player.Health);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void HaloSavesTheLastHeartOnceAndFinalBurnRunsOnUntilItsComboDrains()
+    {
+        play();
+        PlayerManager.EquipPerk(Perk.Halo);
+        PlayerManager.EquipPerk(Perk.FinalBurn);
+        player.TakeDamage(3, Vector2.zero);
+        Assert.Equal(2, player.Health);
+        HostGame.Wait(2f);
+        player.TakeDamage(3, Vector2.zero);
+        Assert.Equal(2, player.Health);
+
+        HostGame.Wait(1.5f);
+        player.TakeDamage(3, Vector2.zero);
+        Assert.False(player.IsDead);
+        Assert.True(BPlayerAgent.InFinalBurn && BComboMeter.InCombo);
+        HostGame.Wait(12f);
+        Assert.True(BResultsOverlay.GameOver);
+        Assert.False(BPlayerAgent.InFinalBurn);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void DeathShowsTheResultsSavedAndReplayRestartsAndContinueGoesToTheShop()
+    {
+        play();
+        PlayerManager.IncreaseScoreProgression(300f);
+        EnvironmentManager.JumpToEnvironment(EnvironmentManager.EnvironmentType.Beach);
+        die();
+        HostGame.Wait(3f);
+        Assert.Equal("New Warp Location!", text("ConfirmHeader"));
+        tap("Confirm");
+        HostGame.Wait(8f);
+        Assert.Equal("3,000", text("ResultsScore"));
+        Assert.Equal("Best Score: 3,000", text("ResultsBest"));
+        Assert.Equal("Level: 3", text("Level"));
+        Assert.Equal("2pts!", text("StatPoints"));
+        Assert.Equal("Reached Stage 2-1", text("StageReached"));
+
+        tap("Replay");
+        Assert.Equal("Gameplay", SceneManager.GetActiveScene().name);
+        Assert.Equal(0f, PlayerManager.CurrentScore);
+        Assert.Equal(2, AdManager.RoundsSinceLastReviveOpportunity);
+        results();
+        tap("Continue");
+        Assert.Equal("Upgrade", SceneManager.GetActiveScene().name);
+
+        TestGame.Restart();
+        SaveLoadManager.Load();
+        Assert.Equal(3000f, PlayerManager.BestScore);
+        Assert.Equal(3, PlayerManager.Instance[Character.Grizz].Level);
+        Assert.True(BLevelProgress.CanWarpToBeach);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void WhenTheCounterAllowsTheReviveAdBringsThePlayerBackOnceARun()
+    {
+        play();
+        Build.Set(AdManager.Instance, "roundsSinceLastReviveOpportunity", 1);
+        die();
+        Assert.Equal("Revive?", text("ConfirmHeader"));
+        HostGame.Wait(2f);
+        tap("Confirm");
+        HostGame.Wait(3f);
+        Assert.False(player.IsDead);
+        Assert.Equal(3, player.Health);
+        Assert.InRange(Camera.main.transform.position.y - player.transform.position.y, -5f, -1f);
+        Assert.InRange(AdManager.RoundsSinceLastReviveOpportunity, 2, 3);
+
+        HostGame.Wait(2f);
+        die();
+        HostGame.Wait(2f);
+        Assert.True(BResultsOverlay.GameOver);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void PauseStopsTimeTogglesTheButtonsShowsPerksAndResumesRestartsAndQuits()
+    {
+        play();
+        tap("Pause");
+        Assert.Equal(0f, Time.timeScale);
+        float at = Time.time;
+        tap("InvisibleButtons");
+        Assert.Equal(0.1f, Object.FindObjectsOfType<Image>().Single(i => i.name == "Dash").color.a, 3);
+        tap("Perks");
+        Assert.NotNull(Object.FindObjectOfType<BEquippedPerksOverlay>());
+        tap("ClosePerks");
+        Assert.Equal(at, Time.time);
+        tap("Resume");
+        Assert.Equal(1f, Time.timeScale);
+
+        PlayerManager.IncreaseScoreProgression(10f);
+        tap("Pause", "Restart", "Confirm");
+        Assert.Equal(0f, PlayerManager.CurrentScore);
+        Assert.NotNull(PlayerManager.PlayerHandle);
+        tap("Pause", "Quit", "Confirm");
+        Assert.Equal("Upgrade", SceneManager.GetActiveScene().name);
+
+        TestGame.Restart();
+        SaveLoadManager.Load();
+        Assert.True(BTouchInputManager.InvisbleButtons);
+        play(null, true);
+        tap("Pause", "Quit", "Confirm");
+        Assert.Equal("Title", SceneManager.GetActiveScene().name);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheFreeGiftAtTheResultsGivesCoinsThenCountsDownToTheNextTier()
+    {
+        play();
+        results();
+        tap("FreeGift", "OpenChest");
+        HostGame.Wait(1f);
+        Assert.Contains(PlayerManager.CoinCount, new uint[] { 50, 100, 200 });
+        tap("GiftContinue");
+        Assert.Null(Object.FindObjectOfType<BGiftOverlay>());
+        Assert.StartsWith("Free Gift in 1m", text("FreeGiftCountdown"));
+        Assert.Equal(1, GiftSpawner.Instance.FreeGiftWaitTier);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AGiftChestHatCanBeEquippedAtOnce()
+    {
+        play();
+        BGiftOverlay.SpawnGift(GiftSpawner.GiftItem.Hat);
+        HostGame.Wait(1f);
+        tap("OpenChest", "EquipNow");
+        Hat hat = PlayerManager.CurrentEquippedHat();
+        Assert.NotEqual(Hat.None, hat);
+        Assert.True(PlayerManager.IsHatUnlocked(hat));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void OnlineTheAdGiftAtTheResultsPlaysAnAdAndGivesAGift()
+    {
+        using (new Loopback())
+        {
+            play();
+            Build.Set(AdManager.Instance, "roundsSinceLastEarnOpportunity", 1);
+            results();
+            tap("AdGift");
+            HostGame.Wait(3f);
+            Assert.NotNull(Object.FindObjectOfType<BGiftOverlay>());
+            Assert.False(HostGame.Tap("AdGift"));
+            Assert.InRange(AdManager.RoundsSinceLastEarnOpportunity, 1, 2);
+        }
+
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ThePrizeMachineTakes200CoinsForAGift()
+    {
+        play();
+        PlayerManager.CoinCount = 250;
+        results();
+        tap("PrizeMachine", "BuyPrize", "ConfirmPrize");
+        Assert.Equal(50u, PlayerManager.CoinCount);
+        HostGame.Wait(1f);
+        tap("OpenChest");
+        HostGame.Wait(1f);
+        tap("GiftContinue");
+        HostGame.Wait(1f);
+        Assert.Null(Object.FindObjectOfType<BWinAPrizeOverlay>());
         Assert.Empty(Engine.Exceptions);
     }
 }

@@ -73,8 +73,13 @@ sealed class Loopback : IDisposable
     }
 }
 
-public class ServiceTests
+public class ServiceTests : IDisposable
 {
+    public void Dispose()
+    {
+        typeof(BDynamicContentManager).GetProperty("CMSInfo").SetValue(null, new BDynamicContentManager.ConfigFile());
+    }
+
     private const string dcmUrl = "http://content.example/games/party-dash/dcm.json";
     private const string sponsorUrl = BSponsorshipManager.BaseURL;
 
@@ -99,6 +104,12 @@ public class ServiceTests
 
     private static string progress() => Convert.ToBase64String(Utilities.ObjectToByteArray(PlayerManager.Instance, new BinaryFormatter()));
 
+    private static void boot()
+    {
+        HostGame.Boot();
+        HostGame.Wait(0.5f);
+    }
+
     private static void title()
     {
         TestGame.Fresh();
@@ -108,10 +119,125 @@ public class ServiceTests
         HostGame.Wait(1f);
     }
 
-    private static void boot()
+    private static void gameplay()
     {
+        TestGame.Fresh();
         HostGame.Boot();
+        BTutorialManager.InTutorial = false;
+        foreach (Perk perk in new[] { Perk.FirstAid, Perk.Halo, Perk.Decoy, Perk.Tipper, Perk.Feint })
+        {
+            PlayerManager.UnlockPerk(perk);
+        }
+
+        SceneManager.LoadScene("Gameplay");
+        HostGame.Wait(1f);
+    }
+
+    private static bool black() => GameObject.Find("AdBlackCanvas") is GameObject overlay && overlay.GetComponent<Canvas>().enabled;
+
+    /// <summary>
+    /// Starts an ad of _type with _start: nothing is drawn or heard while it plays; after it everything
+    /// is back, the black overlay hidden and the ad's analytics event recorded.
+    /// </summary>
+    private static void watchAd(AdManager.CFAdType _type, Func<bool> _start)
+    {
+        Analytics.CustomEvents.Clear();
+        BAudioManager.Instance.CreateAndPlayAudio(Build.Clip("loop"), true);
+        AudioSource[] sounds = UnityEngine.Object.FindObjectsOfType<AudioSource>();
+        Assert.True(_start());
         HostGame.Wait(0.5f);
+        Assert.True(FreewheelManager.AdIsPlaying);
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<Canvas>(), c => c.enabled);
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<Renderer>(), r => r.enabled);
+        Assert.All(sounds.Where(a => a != null), a => Assert.True(a.mute));
+        HostGame.Wait(1f);
+        Assert.False(FreewheelManager.AdIsPlaying);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<Canvas>(), c => c.enabled);
+        Assert.DoesNotContain(sounds.Where(a => a != null), a => a.mute);
+        Assert.False(black());
+        Assert.Equal(_type.ToString(), Analytics.CustomEvents.Single(e => e.Key == "Freewheel_Ad_Type").Value["type"]);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    private static void upgrade()
+    {
+        BShopHandler.SeenShopTutorial = true;
+        SceneManager.LoadScene("Upgrade");
+        HostGame.Wait(1.5f);
+    }
+
+    private static string text(string _name) => UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>().Last(t => t.gameObject.name == _name).text;
+
+    private static bool shown(string _name) => UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.gameObject.name == _name);
+
+    /// <summary>
+    /// A secret room's station where the player stands: touching it plays its ad.
+    /// </summary>
+    private static bool station(BStation.StationType _type)
+    {
+        BStation station = Build.Add<BStation>("Station");
+        station.SetType(_type);
+        station.gameObject.layer = LayerMask.NameToLayer("OnlyHitPlayer");
+        station.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+        station.transform.position = PlayerManager.PlayerHandle.transform.position;
+        return true;
+    }
+
+    [Fact]
+    public void EveryAdTypeGivesItsRewardAndCallsBackAfterTheAdWithTheSceneHiddenAndSilentMeanwhile()
+    {
+        foreach (AdManager.CFAdType type in Enum.GetValues(typeof(AdManager.CFAdType)))
+        {
+            gameplay();
+            BPlayerAgent player = PlayerManager.PlayerHandle;
+            Func<bool> rewarded = () => BGameCenterManager.HasRerolledOnce;
+            switch (type)
+            {
+                case AdManager.CFAdType.Revive:
+                    Build.Set(AdManager.Instance, "roundsSinceLastReviveOpportunity", 1);
+                    player.DoInstantKill(Vector2.up);
+                    rewarded = () => !player.IsDead;
+                    break;
+                case AdManager.CFAdType.HealStation:
+                    player.TakeDamage(1, Vector2.zero);
+                    rewarded = () => player.Health == player.MaxHealth;
+                    break;
+                case AdManager.CFAdType.PerkStation:
+                    rewarded = () => shown("StationChoice1");
+                    break;
+                case AdManager.CFAdType.Reroll:
+                    BLevelEndOverlay.LaunchLevelEndOverlay();
+                    break;
+                case AdManager.CFAdType.RerollPerkStation:
+                    BPerkStationOverlay.LaunchPerkOverlay();
+                    break;
+                default:
+                    rewarded = () => shown("OpenChest");
+                    break;
+            }
+
+            HostGame.Wait(1f);
+            Assert.False(rewarded());
+            bool calledBack = false;
+            watchAd(type, () =>
+            {
+                AdManager.PlayAdForType(type).Add(() => calledBack = true);
+                return true;
+            });
+            Assert.True(calledBack);
+            Assert.True(rewarded(), type.ToString());
+        }
+    }
+
+    [Fact]
+    public void APerkStationOffersPerksAfterItsAdAndItsRerollAdRollsThemAgain()
+    {
+        gameplay();
+        watchAd(AdManager.CFAdType.PerkStation, () => station(BStation.StationType.Perk));
+        Assert.True(HostGame.Tap("StationReroll"));
+        watchAd(AdManager.CFAdType.RerollPerkStation, () => HostGame.Tap("Confirm"));
+        Assert.True(BGameCenterManager.HasRerolledOnce);
+        Assert.True(HostGame.Tap("StationChoice1"));
     }
 
     [Fact]
@@ -130,18 +256,25 @@ public class ServiceTests
     }
 
     [Fact]
-    public void ContentConfigOnlineTakesTheServersFileAndCachesIt()
+    public void ContentConfigOnlineComesFromTheServerIntoTheShopAndTheCache()
     {
         TestGame.Fresh();
-        string server = "{\"featuredIP\":\"Ben10\",\"lockedHats\":[{\"key\":\"SharkHat\",\"unlockDate\":\"2999-01-01\"}]}";
+        string server = "{\"lockedHats\":[{\"key\":\"BlossomBow\",\"unlockDate\":\"2999-01-01\"}],\"classified\":[{\"key\":\"Panda\",\"unlockDate\":\"2999-01-01\"}],\"featuredIP\":\"WeBareBears\"}";
         using (new Loopback(dcmUrl, server))
         {
             boot();
         }
 
-        Assert.Equal(IntellectualProperty.Ben10, BDynamicContentManager.CMSInfo.GetFeaturedIP());
-        Assert.True(BDynamicContentManager.CMSInfo.IsHatLocked(Hat.SharkHat));
         Assert.Equal(server, File.ReadAllText(cachePath));
+        upgrade();
+        HostGame.Tap("Hats");
+        Assert.Equal("Uncle Grandpa's Beanie", text("ItemName"));
+        HostGame.Tap("NextCharacter");
+        HostGame.Wait(1.5f);
+        Assert.Equal("500", text("CharacterPrice"));
+        HostGame.Tap("NextCharacter");
+        HostGame.Wait(1.5f);
+        Assert.Equal("????", text("CharacterName"));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -167,8 +300,7 @@ public class ServiceTests
             TestGame.Fresh();
             using (Loopback server = new Loopback(sponsorUrl + "config.json", "{\"sampleImage\":{\"expirationDate\":\"" + expiry + "\",\"path\":\"sample.png\",\"dimensions\":{\"width\":64,\"height\":32}}}", sponsorUrl + "sample.png", "png"))
             {
-                HostGame.Boot();
-                HostGame.Wait(0.5f);
+                boot();
                 bool inDate = expiry.StartsWith("2999");
                 Assert.Equal(inDate, server.Asked.Contains(sponsorUrl + "sample.png"));
                 Assert.Equal(inDate, BSponsorshipManager.CheckIfActive(BSponsorshipManager.sampleKey));
@@ -189,12 +321,13 @@ public class ServiceTests
         double[] hours = NotificationService.ScheduledNotifications.Select(n => (n.FireDate - DateTime.Now).TotalHours).ToArray();
         Assert.Equal(new[] { 5.0, 29.0, 77.0 }, hours.Select(h => Math.Round(h, 1)));
 
-        GameNotifications.AllowNotifications = false;
-        GameNotifications.CreateNotifications();
-        Assert.Empty(NotificationService.ScheduledNotifications);
-        GameNotifications.AllowNotifications = true;
         GiftSpawner.Instance.TimeSinceLastFreeGift = DateTime.UtcNow.AddHours(-6);
         GameNotifications.CreateNotifications();
+        Assert.Empty(NotificationService.ScheduledNotifications);
+        GiftSpawner.Instance.TimeSinceLastFreeGift = DateTime.UtcNow;
+        GameNotifications.AllowNotifications = false;
+        GameNotifications.CreateNotifications();
+        GameNotifications.AllowNotifications = true;
         Assert.Empty(NotificationService.ScheduledNotifications);
     }
 
@@ -226,13 +359,66 @@ public class ServiceTests
     public void TheReceiptCheckRefusesAPurchaseHandedInByATest()
     {
         title();
+        upgrade();
+        HostGame.Tap("Outfits");
+        HostGame.Tap("Purchase");
         string before = progress();
-        bool granted = false;
-        StoreListener.OnProcessPurchaseSuccess += p => granted = true;
-        Assert.Equal(PurchaseProcessingResult.Complete, UnityPurchasing.TestHandPurchase(ShopItemInventory.HatPackID, "{\"Store\":\"GooglePlay\"}"));
+        Analytics.CustomEvents.Clear();
+        Assert.Equal(PurchaseProcessingResult.Complete, UnityPurchasing.TestHandPurchase(ShopItemInventory.AllOutfitsID, "{\"Store\":\"GooglePlay\"}"));
         HostGame.Wait(1f);
-        Assert.False(granted);
         Assert.Equal(before, progress());
+        Assert.Empty(Analytics.CustomEvents);
+        Assert.True(shown("BuyWithMoney"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void SendingTheAppAwayRemindsOfTheGiftAndPausesTheRunButNotAnAdComingBackClearsThem()
+    {
+        gameplay();
+        AdManager.PlayAdForType(AdManager.CFAdType.HealStation);
+        HostGame.Wait(0.5f);
+        Engine.SetApplicationPause(true);
+        Engine.SetApplicationPause(false);
+        HostGame.Wait(1.5f);
+        Assert.False(BPauseOverlay.IsPaused);
+
+        GiftSpawner.Instance.FreeGiftWaitTier = 3;
+        GiftSpawner.Instance.TimeSinceLastFreeGift = DateTime.UtcNow;
+        Engine.SetApplicationPause(true);
+        Engine.Frame();
+        Assert.Equal(3, NotificationService.ScheduledNotifications.Count);
+        Assert.True(BPauseOverlay.IsPaused);
+        Assert.Equal(0f, Time.timeScale);
+
+        Engine.SetApplicationPause(false);
+        Engine.Frame();
+        Assert.Empty(NotificationService.ScheduledNotifications);
+        Assert.True(BPauseOverlay.IsPaused);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void WatchCNAndACoinPurchaseAreRecorded()
+    {
+        gameplay();
+        Analytics.CustomEvents.Clear();
+        using (new Loopback())
+        {
+            PlayerManager.PlayerHandle.DoInstantKill(Vector2.up);
+            HostGame.Wait(3f);
+            Assert.True(HostGame.Tap("WatchCN"));
+        }
+
+        Assert.Equal("https://play.google.com/store/apps/details?id=com.turner.cnvideoapp", Engine.OpenedUrls.Last());
+        PlayerManager.CoinCount = 200;
+        upgrade();
+        HostGame.Tap("Hats");
+        HostGame.Tap("Purchase");
+        HostGame.Tap("Confirm");
+        Assert.Equal(new[] { "WatchCN", "PurchaseItem" }, Analytics.CustomEvents.Select(e => e.Key));
+        Assert.Equal("no", Analytics.CustomEvents[0].Value["AppInstalled"]);
+        Assert.Equal("gold", Analytics.CustomEvents[1].Value["type"]);
         Assert.Empty(Engine.Exceptions);
     }
 }

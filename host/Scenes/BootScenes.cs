@@ -29,7 +29,6 @@ public static class BootScenes
         GameObject app = Build.Go("App");
         app.AddComponent<BDataLoader>();
         app.AddComponent<BAppInit>();
-        app.AddComponent<BAppEventListener>();
         app.AddComponent<BDynamicContentManager>();
         app.AddComponent<BSponsorshipManager>();
         Services.AddTo(app.transform);

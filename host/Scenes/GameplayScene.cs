@@ -24,13 +24,15 @@ public static class GameplayScene
         Build.Go("GameManager", root).tag = "GameManager";
         Build.Add<BGameplaySleep>("GameplaySleep", root);
         Build.Add<BLevelProgress>("LevelProgress", root);
-        Build.Set(Build.Add<BTutorialManager>("TutorialManager", root), "tutorialFloors", 10);
+        Build.Set(Build.Add<BTutorialManager>("TutorialManager", root), "tutorialFloors", 5);
         BPartyDashAudio audio = Build.Add<BPartyDashAudio>("PartyDashAudio", root);
         audio.TurretBreakSound = Build.Clip("turret_break");
         audio.HealSound = Build.Clip("heal");
         audio.SecretRoomSound = Build.Clip("secret_room");
         effectsPool(root);
-        BCharacterMove move = player(root);
+        // The level (the map's parent, which the results tear down) holds the player and the stage.
+        Transform level = Build.Go("Level", root).transform;
+        BCharacterMove move = player(level);
         Camera cam = Build.Add<Camera>("Main Camera", root);
         cam.tag = "MainCamera";
         cam.orthographicSize = 8f;
@@ -38,7 +40,7 @@ public static class GameplayScene
         cam.gameObject.AddComponent<BCameraCreepAndFollow>();
         Build.Add<Camera>("UICamera", root).tag = "UICamera";
         Services.AddTo(root);
-        GameplayStage.AddTo(root);
+        GameplayStage.AddTo(level);
 
         Transform overlays = Build.Canvas("Overlays", root).transform;
         BPauseOverlay pause = pauseOverlay(overlays);
@@ -112,7 +114,7 @@ public static class GameplayScene
         Build.Set(pool, "slimeProjectilePrefab", Engine.CreatePrefab(() => projectile("slimeProjectile", 1f)));
         Build.Set(pool, "turretProjectilePrefab", Engine.CreatePrefab(() => projectile("turretProjectile", 0f)));
         Build.Set(pool, "iceDashPfxPrefab", Engine.CreatePrefab(() => Build.Add<CFX_AutoDestructShuriken>("iceDashPfx").gameObject));
-        Build.Set(pool, "coinDropPrefab", Engine.CreatePrefab(() => body("coinDrop", "Default", 1f, true)));
+        Build.Set(pool, "coinDropPrefab", Engine.CreatePrefab(() => body("coinDrop", "OnlyHitPlayer", 0f, true).AddComponent<BCoin>().gameObject));
         Build.Set(pool, "lineOfFirePrefab", Engine.CreatePrefab(() => body("lineOfFire", "PlayerProjectile", 0f, true).AddComponent<BLineOfFireBox>().gameObject));
         Build.Set(pool, "bombExplodePrefab", Engine.CreatePrefab(() => spine("bombExplode", null, "animation", 0.5f).gameObject.AddComponent<BBombExplode>().gameObject));
     }
@@ -204,6 +206,8 @@ public static class GameplayScene
         }
 
         Build.Button("Perks", c, pause, "Info");
+        Build.Button("Debug", c, pause, "LaunchDebug");
+        BootScenes.DebugOverlay(_parent);
         Build.Set(pause, "musicButton", Build.Button("Music", c, pause, "ToggleMusicMute").GetComponent<Image>());
         Build.Set(pause, "sfxButton", Build.Button("Sfx", c, pause, "ToggleSfxMute").GetComponent<Image>());
         Build.Set(pause, "actionImage", Build.Button("InvisibleButtons", c, pause, "ToggleInvisibleButton").GetComponent<Image>());
@@ -227,6 +231,7 @@ public static class GameplayScene
         Build.Set(results, "freeGiftText", Build.Text("FreeGiftReady", gift.transform, "Free Gift!", false));
         Build.Set(results, "freeGiftIcon", Build.Image("FreeGiftIcon", gift.transform, false).gameObject);
         Button prize = Build.Button("PrizeMachine", c, results, "PrizeMachine");
+        prize.interactable = false;
         Build.Set(results, "winAPrizeButton", prize);
         GameObject remaining = Build.Ui("PrizeRemaining", prize.transform);
         Build.Text("PrizeRemainingText", remaining.transform);
