@@ -35,7 +35,7 @@ public class BBaseEnemyAgent : MonoBehaviour
     /// <summary>
     /// The decoy while one is out, else the player (null when there is neither).
     /// </summary>
-    protected Transform target
+    protected Transform Target
     {
         get
         {
@@ -62,7 +62,7 @@ public class BBaseEnemyAgent : MonoBehaviour
             return;
         }
 
-        Transform aim = target;
+        Transform aim = Target;
         float dx = aim != null ? aim.position.x - transform.position.x : 0f;
         bool chase = aim != null && Mathf.Abs(aim.position.y - transform.position.y) < 1f && Mathf.Abs(dx) < sightRange && Mathf.Abs(dx) > 0.1f;
         rb.velocity = new Vector2(chase ? Mathf.Sign(dx) * moveSpeed : 0f, rb.velocity.y);

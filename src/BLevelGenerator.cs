@@ -163,6 +163,8 @@ public class BLevelGenerator : MonoBehaviour
             levelMap.SetTile(x, 0, Generator.MAIN_LAYER, ids.FloorIDs[TileIDSet.SolidStart]);
         }
 
+        copy(top, height - 1, ids);
+
         LinkedList<Vector2> spots = Generator.GetEmptySpots(levelMap, ids, 1, bodyTop);
         if (TutorialChunkData.Instance.DoneTurretTutorial)
         {
@@ -195,10 +197,10 @@ public class BLevelGenerator : MonoBehaviour
             if (top == startChunk && enemy != null && !isDone(tutorial) && hasTile(levelMap, 1, bodyTop, ids.EnemyIDMapping[enemy.Value]))
             {
                 top = markDone(tutorial);
+                copy(top, height - 1, ids);
             }
         }
 
-        copy(top, height - 1, ids);
         levelMap.Build();
         CreateEnvironmentLines(levelMap);
     }

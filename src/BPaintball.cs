@@ -3,13 +3,15 @@ using UnityEngine;
 
 /// <summary>
 /// A pooled projectile (paintballs and the thrown shards). BEffectsPool sets handle (the pool) and
-/// launches it through rb. It goes back to its pool when it hits something solid or after
-/// lifetime seconds.
+/// launches it through rb. It passes the player; it hurts an enemy it hits, and goes back to its
+/// pool when it hits something solid or after lifetime seconds.
 /// </summary>
 public class BPaintball : MonoBehaviour
 {
     public ObjectPool handle;
     public Rigidbody2D rb;
+
+    private const float knockback = 4f;
 
     [SerializeField] private float lifetime = 1f;
     private float timeLeft;
@@ -38,6 +40,17 @@ public class BPaintball : MonoBehaviour
 
     private void OnCollisionEnter2D(Collision2D _collision)
     {
+        if (_collision.gameObject.GetComponentInParent<BPlayerAgent>() != null)
+        {
+            return;
+        }
+
+        BBaseEnemyAgent enemy = _collision.gameObject.GetComponent<BBaseEnemyAgent>();
+        if (enemy != null)
+        {
+            enemy.TakeDamage(1, rb.velocity.normalized * knockback);
+        }
+
         release();
     }
 

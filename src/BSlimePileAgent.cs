@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class BSlimePileAgent : BBaseEnemyAgent
 {
-    [SerializeField] private float throwInterval = 2f;
+    [SerializeField] private float throwInterval = 3f;
 
     private float cooldown;
 
@@ -17,7 +17,7 @@ public class BSlimePileAgent : BBaseEnemyAgent
         base.FixedUpdate();
 
         cooldown -= Time.fixedDeltaTime;
-        Transform aim = target;
+        Transform aim = Target;
         if (cooldown <= 0f && aim != null && Mathf.Abs(aim.position.y - transform.position.y) < 1f && Mathf.Abs(aim.position.x - transform.position.x) < sightRange)
         {
             cooldown = throwInterval;

@@ -297,6 +297,7 @@ public class StageTests : IDisposable
         reachBottom();
         Assert.Equal("Stage 1-1 Cleared!", text("StageCleared"));
         Assert.Equal(1, EnvironmentManager.Level);
+        BGameCenterManager.HasRerolledOnce = false;
         Assert.True(HostGame.Tap("LevelEndReroll"));
         Assert.True(HostGame.Tap("Confirm"));
         HostGame.Wait(3f);
@@ -379,13 +380,17 @@ public class StageTests : IDisposable
     }
 
     [Fact]
-    public void TutorialChunksComeOnTopOnceEachAndAreSaved()
+    public void TutorialChunksComeOnTopOnceEachAnEnemysWhenItIsFirstPlacedAndAreSaved()
     {
         play(0, false);
         Assert.Contains(Enumerable.Range(0, 16), c => TileIDSet.Vegas.SpikeIDs.Contains(map.GetTile(c, map.height - 5, 0)));
         SceneManager.LoadScene("Gameplay");
         HostGame.Wait(0.5f);
         Assert.Equal(TileIDSet.Vegas.TurretID, map.GetTile(1, map.height - 4, 0));
+        SceneManager.LoadScene("Gameplay");
+        HostGame.Wait(0.5f);
+        Assert.Contains(Enumerable.Range(0, 16), c => TileIDSet.Vegas.EnemyIDMapping.ContainsValue(map.GetTile(c, map.height - 4, 0)));
+        Assert.True(TutorialChunkData.Instance.DonePigeonTutorial || TutorialChunkData.Instance.DoneSlimeTutorial);
         TestGame.Restart();
         SaveLoadManager.Load();
         Assert.True(TutorialChunkData.Instance.DoneSpikeTutorial);

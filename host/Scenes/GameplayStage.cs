@@ -252,7 +252,7 @@ public static class GameplayStage
         go.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
         BBaseEnemyAgent agent = _type == EnemyType.SlimePile ? go.AddComponent<BSlimePileAgent>() : go.AddComponent<BBaseEnemyAgent>();
         int[] health = { 1, 1, 1, 2, 1, 3 };
-        float[] speed = { 2.5f, 0f, 1f, 1.5f, 2f, 1f };
+        float[] speed = { 2f, 0f, 1f, 1.5f, 2f, 1f };
         Build.Set(agent, "health", health[(int)_type]);
         Build.Set(agent, "moveSpeed", speed[(int)_type]);
         return go;
