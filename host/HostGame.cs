@@ -33,6 +33,8 @@ public static class HostGame
     public static void Boot()
     {
         Register();
+        // A fixed seed, so every run of the same taps plays the same.
+        UnityEngine.Random.InitState(1);
         SceneManager.LoadScene(BootScene);
         Engine.Frame();
     }
