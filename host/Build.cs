@@ -83,6 +83,23 @@ public static class Build
         return _overlay.container;
     }
 
+    /// <summary>
+    /// A scene's confirm / notice / error dialog (each scene that shows one needs its own). The prefix
+    /// and button names keep its objects apart from others of the same scene.
+    /// </summary>
+    public static BGenericConfirmOverlay ConfirmOverlay(Transform _root, string _prefix = "", string _confirm = "Confirm", string _cancel = "Cancel")
+    {
+        BGenericConfirmOverlay dialog = Ui("ConfirmOverlay", _root, 1080, 1920).AddComponent<BGenericConfirmOverlay>();
+        Transform panel = Frame(dialog);
+        Set(dialog, "header", Text(_prefix + "Header", panel));
+        Set(dialog, "body", Text(_prefix + "Body", panel));
+        Button confirm = Button(_confirm, panel, null, null);
+        Ui("Label", confirm.transform).AddComponent<UnityEngine.UI.Text>().text = "OK";
+        Set(dialog, "confirm", confirm);
+        Set(dialog, "cancel", Button(_cancel, panel, null, null));
+        return dialog;
+    }
+
     public static Sprite Sprite(string _name)
     {
         Sprite sprite = UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f), 100);

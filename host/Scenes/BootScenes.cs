@@ -85,7 +85,7 @@ public static class BootScenes
         Build.Button("Play", root, scene, "OnPlay");
         Build.Button("Options", root, scene, "OnOptions");
         options(root, scene);
-        ConfirmOverlay(root);
+        Build.ConfirmOverlay(root);
         DebugOverlay(root);
     }
 
@@ -135,22 +135,6 @@ public static class BootScenes
     private static RectTransform button(string _name, Transform _parent, Object _target, string _method)
     {
         return (RectTransform)Build.Button(_name, _parent, _target, _method).transform;
-    }
-
-    /// <summary>
-    /// The scene's confirm / notice / error dialog (each scene that shows one needs its own).
-    /// </summary>
-    public static BGenericConfirmOverlay ConfirmOverlay(Transform _root)
-    {
-        BGenericConfirmOverlay dialog = Build.Ui("ConfirmOverlay", _root).AddComponent<BGenericConfirmOverlay>();
-        Transform panel = Build.Frame(dialog);
-        Build.Set(dialog, "header", Build.Text("Header", panel));
-        Build.Set(dialog, "body", Build.Text("Body", panel));
-        Button confirm = Build.Button("Confirm", panel, null, null);
-        Build.Ui("Label", confirm.transform).AddComponent<Text>().text = "OK";
-        Build.Set(dialog, "confirm", confirm);
-        Build.Set(dialog, "cancel", Build.Button("Cancel", panel, null, null));
-        return dialog;
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 // The Gameplay scene: the player, cameras, HUD, touch controls, effect pools and the run's overlays;
 // and the UI prefabs the run spawns (gift chest, prize machine, its confirm, equipped perks).
+using System.Collections.Generic;
 using System.Linq;
 using Spine.Unity;
 using TMPro;
@@ -49,7 +50,7 @@ public static class GameplayScene
         levelEnd(overlays);
         perkStation(overlays);
         gearAcquired(overlays);
-        confirmOverlay(overlays);
+        Build.ConfirmOverlay(overlays, "Confirm");
     }
 
     private static BCharacterMove player(Transform _root)
@@ -92,31 +93,45 @@ public static class GameplayScene
         return move;
     }
 
+    /// <summary>
+    /// The pools' prefabs by BEffectsPool field name, made once: every stage reloads the scene.
+    /// </summary>
+    private static Dictionary<string, GameObject> effectPrefabs;
+
     private static void effectsPool(Transform _root)
     {
         BEffectsPool pool = Build.Add<BEffectsPool>("EffectsPool", _root);
-        foreach (string name in new[] { "dashPath", "dashTrail", "landDust", "stopDust", "hit1", "hit2", "poof", "wallBreak", "crateBreak", "cardboardBoxBreak", "lobsterBreak", "vaseBreak", "trashCanBreak", "iceBreak", "iceBlock", "iceDashPath" })
+        if (effectPrefabs == null)
         {
-            Build.Set(pool, name + "Prefab", Engine.CreatePrefab(() => spine(name, null, "animation", 0.3f).gameObject));
-        }
-
-        foreach (string name in new[] { "paintball", "crateShard", "cardboardShard", "vaseShard", "lobsterShard", "trashShard", "iceShard", "wallShard" })
-        {
-            Build.Set(pool, name + "Prefab", Engine.CreatePrefab(() =>
+            effectPrefabs = new Dictionary<string, GameObject>();
+            foreach (string name in new[] { "dashPath", "dashTrail", "landDust", "stopDust", "hit1", "hit2", "poof", "wallBreak", "crateBreak", "cardboardBoxBreak", "lobsterBreak", "vaseBreak", "trashCanBreak", "iceBreak", "iceBlock", "iceDashPath" })
             {
-                GameObject shot = body(name, "PlayerProjectile", 0f, false);
-                shot.AddComponent<BPaintball>();
-                shot.AddComponent<tk2dSprite>();
-                return shot;
-            }));
+                effectPrefabs[name + "Prefab"] = Engine.CreatePrefab(() => spine(name, null, "animation", 0.3f).gameObject);
+            }
+
+            foreach (string name in new[] { "paintball", "crateShard", "cardboardShard", "vaseShard", "lobsterShard", "trashShard", "iceShard", "wallShard" })
+            {
+                effectPrefabs[name + "Prefab"] = Engine.CreatePrefab(() =>
+                {
+                    GameObject shot = body(name, "PlayerProjectile", 0f, false);
+                    shot.AddComponent<BPaintball>();
+                    shot.AddComponent<tk2dSprite>();
+                    return shot;
+                });
+            }
+
+            effectPrefabs["slimeProjectilePrefab"] = Engine.CreatePrefab(() => projectile("slimeProjectile", 1f));
+            effectPrefabs["turretProjectilePrefab"] = Engine.CreatePrefab(() => projectile("turretProjectile", 0f));
+            effectPrefabs["iceDashPfxPrefab"] = Engine.CreatePrefab(() => Build.Add<CFX_AutoDestructShuriken>("iceDashPfx").gameObject);
+            effectPrefabs["coinDropPrefab"] = Engine.CreatePrefab(() => body("coinDrop", "OnlyHitPlayer", 0f, true).AddComponent<BCoin>().gameObject);
+            effectPrefabs["lineOfFirePrefab"] = Engine.CreatePrefab(() => body("lineOfFire", "PlayerProjectile", 0f, true).AddComponent<BLineOfFireBox>().gameObject);
+            effectPrefabs["bombExplodePrefab"] = Engine.CreatePrefab(() => spine("bombExplode", null, "animation", 0.5f).gameObject.AddComponent<BBombExplode>().gameObject);
         }
 
-        Build.Set(pool, "slimeProjectilePrefab", Engine.CreatePrefab(() => projectile("slimeProjectile", 1f)));
-        Build.Set(pool, "turretProjectilePrefab", Engine.CreatePrefab(() => projectile("turretProjectile", 0f)));
-        Build.Set(pool, "iceDashPfxPrefab", Engine.CreatePrefab(() => Build.Add<CFX_AutoDestructShuriken>("iceDashPfx").gameObject));
-        Build.Set(pool, "coinDropPrefab", Engine.CreatePrefab(() => body("coinDrop", "OnlyHitPlayer", 0f, true).AddComponent<BCoin>().gameObject));
-        Build.Set(pool, "lineOfFirePrefab", Engine.CreatePrefab(() => body("lineOfFire", "PlayerProjectile", 0f, true).AddComponent<BLineOfFireBox>().gameObject));
-        Build.Set(pool, "bombExplodePrefab", Engine.CreatePrefab(() => spine("bombExplode", null, "animation", 0.5f).gameObject.AddComponent<BBombExplode>().gameObject));
+        foreach (KeyValuePair<string, GameObject> prefab in effectPrefabs)
+        {
+            Build.Set(pool, prefab.Key, prefab.Value);
+        }
     }
 
     private static GameObject body(string _name, string _layer, float _gravity, bool _trigger)
@@ -320,18 +335,6 @@ public static class GameplayScene
         Build.Set(gear, "piecesToAnimate", new[] { c.gameObject });
         Build.Button("GearEquipNow", c, gear, "EquipNow");
         Build.Button("GearClose", c, gear, "Close");
-    }
-
-    private static void confirmOverlay(Transform _parent)
-    {
-        BGenericConfirmOverlay confirm = Build.Add<BGenericConfirmOverlay>("ConfirmOverlay", _parent);
-        Transform c = Build.Frame(confirm);
-        Build.Set(confirm, "header", Build.Text("ConfirmHeader", c));
-        Build.Set(confirm, "body", Build.Text("ConfirmBody", c));
-        Button yes = Build.Button("Confirm", c, null, null);
-        Build.Ui("Label", yes.transform).AddComponent<Text>();
-        Build.Set(confirm, "confirm", yes);
-        Build.Set(confirm, "cancel", Build.Button("Cancel", c, null, null));
     }
 
     /// <summary>

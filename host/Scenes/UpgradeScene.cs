@@ -26,7 +26,7 @@ public static class UpgradeScene
         stats(root);
         shop(root);
         confirmOverlay(root);
-        genericOverlay(root);
+        Build.ConfirmOverlay(root, "Notice", "OK", "Close");
     }
 
     private static void characters(Transform _root)
@@ -162,16 +162,6 @@ public static class UpgradeScene
         Build.Set(overlay, "cancel", Build.Button("Cancel", c, null, null));
         Build.Set(overlay, "notEnoughCoinsSound", Build.Clip("Audio/not_enough_coins", 0.5f));
         Build.Set(overlay, "purchaseSound", Build.Clip("Audio/purchase", 0.5f));
-    }
-
-    private static void genericOverlay(Transform _root)
-    {
-        BGenericConfirmOverlay overlay = Build.Ui("GenericConfirmOverlay", _root, 1080, 1920).AddComponent<BGenericConfirmOverlay>();
-        Transform c = Build.Frame(overlay);
-        Build.Set(overlay, "header", Build.Text("NoticeHeader", c));
-        Build.Set(overlay, "body", Build.Text("NoticeBody", c));
-        Build.Set(overlay, "confirm", Build.Button("OK", c, null, null));
-        Build.Set(overlay, "cancel", Build.Button("Close", c, null, null));
     }
 
     private static GameObject pip(string _name)
