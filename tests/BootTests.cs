@@ -40,6 +40,7 @@ public class BootTests
         TestGame.Fresh();
         BAudioManager.MusicMuted = BAudioManager.SfxMuted = false;
         HostGame.Boot();
+        BTitleScene.HasSeenAgreement = true;
         SceneManager.LoadScene("Title");
         Engine.Frame();
     }
@@ -215,11 +216,10 @@ public class BootTests
     }
 
     [Fact]
-    public void ResetDataCancelKeepsProgressAndConfirmWipesItAndReloadsTitle()
+    public void ResetDataCancelKeepsProgressAndConfirmWipesItAndReloadsTitleWithTheAgreement()
     {
         toTitle();
         PlayerManager.CoinCount = 500;
-        BTitleScene.HasSeenAgreement = true;
         SaveLoadManager.Save();
         openSettings();
 
@@ -237,6 +237,10 @@ public class BootTests
         Assert.False(BTitleScene.HasSeenAgreement);
         Assert.Equal("Title", scene);
         Assert.True(title == null);
+        HostGame.Wait(1);
+        Assert.True(HostGame.Tap("Accept"));
+        Assert.Equal(BootScenes.Instructions, scene);
+        Assert.True(BTitleScene.HasSeenAgreement);
         Assert.Empty(Engine.Exceptions);
     }
 

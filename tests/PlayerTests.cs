@@ -390,6 +390,7 @@ public class PlayerTests : System.IDisposable
         HostGame.Wait(1f);
         Assert.Contains(PlayerManager.CoinCount, new uint[] { 50, 100, 200 });
         tap("GiftContinue");
+        Assert.Equal(PlayerManager.CoinCount.ToString("n0"), text("ResultsCoins"));
         Assert.Null(Object.FindObjectOfType<BGiftOverlay>());
         Assert.StartsWith("Free Gift in 1m", text("FreeGiftCountdown"));
         Assert.Equal(1, GiftSpawner.Instance.FreeGiftWaitTier);

@@ -373,7 +373,7 @@ public class ServiceTests : IDisposable
     }
 
     [Fact]
-    public void SendingTheAppAwayRemindsOfTheGiftAndPausesTheRunButNotAnAdComingBackClearsThem()
+    public void SendingTheAppAwayFromAnyScreenRemindsOfTheGiftAndPausesTheRunButNotAnAdComingBackClearsThem()
     {
         gameplay();
         AdManager.PlayAdForType(AdManager.CFAdType.HealStation);
@@ -395,6 +395,20 @@ public class ServiceTests : IDisposable
         Engine.Frame();
         Assert.Empty(NotificationService.ScheduledNotifications);
         Assert.True(BPauseOverlay.IsPaused);
+
+        Time.timeScale = 1f;
+        foreach (Action screen in new Action[] { () => SceneManager.LoadScene("Title"), upgrade })
+        {
+            screen();
+            HostGame.Wait(1f);
+            Engine.SetApplicationPause(true);
+            Engine.Frame();
+            Assert.Equal(3, NotificationService.ScheduledNotifications.Count);
+            Engine.SetApplicationPause(false);
+            Engine.Frame();
+            Assert.Empty(NotificationService.ScheduledNotifications);
+        }
+
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -3,7 +3,8 @@
 // pages. Accept goes on to Custom_ToS.nextScene = Instructions (Custom_ToS says it leads to play),
 // whose tap goes to Gameplay. banner, where later launches land, is a full-screen banner whose
 // tap goes on to Title through Custom_ToS. Nothing in the code loads the instructions screen by
-// name, so it is named "Instructions" and reached from Story.
+// name, so it is named "Instructions" and reached from the agreement: in Story, or on Title after
+// a reset.
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -56,11 +57,21 @@ public static class BootScenes
     private static void story()
     {
         Transform root = Build.Canvas("Story").transform;
-        BFirsttimeLegalOverlay overlay = Build.Ui("LegalOverlay", root).AddComponent<BFirsttimeLegalOverlay>();
+        Build.Add<BAppEventListener>("AppEventListener", root);
+        legalOverlay(root, titleScene(root));
+    }
+
+    /// <summary>
+    /// The agreement, beside the BTitleScene that opens its legal pages. Accept goes on to the
+    /// instructions screen.
+    /// </summary>
+    private static void legalOverlay(Transform _root, BTitleScene _title)
+    {
+        BFirsttimeLegalOverlay overlay = Build.Ui("LegalOverlay", _root).AddComponent<BFirsttimeLegalOverlay>();
         Transform panel = Build.Frame(overlay);
         Build.Text("Header", panel, "Terms of Use and Privacy Policy");
         Build.Text("Body", panel, "Please read and accept the Terms of Use and the Privacy Policy to play.");
-        overlay.TitleOverlay = titleScene(root);
+        overlay.TitleOverlay = _title;
         overlay.cToS = overlay.gameObject.AddComponent<Custom_ToS>();
         overlay.cToS.nextScene = Instructions;
         Build.Button("Accept", panel, overlay, "Accept");
@@ -71,6 +82,7 @@ public static class BootScenes
     private static void banner()
     {
         Transform root = Build.Canvas("banner").transform;
+        Build.Add<BAppEventListener>("AppEventListener", root);
         Build.Image("Banner", root);
         Custom_ToS next = Build.Add<Custom_ToS>("Next", root);
         next.nextScene = "Title";
@@ -82,11 +94,13 @@ public static class BootScenes
         Transform root = Build.Canvas("Title").transform;
         Build.Image("Logo", root);
         BTitleScene scene = titleScene(root);
+        Build.Add<BAppEventListener>("AppEventListener", root);
         Build.Button("Play", root, scene, "OnPlay");
         Build.Button("Options", root, scene, "OnOptions");
         options(root, scene);
         Build.ConfirmOverlay(root);
         DebugOverlay(root);
+        if (!BTitleScene.HasSeenAgreement) legalOverlay(root, scene);
     }
 
     private static BTitleScene titleScene(Transform _root)
@@ -154,6 +168,7 @@ public static class BootScenes
     private static void credits()
     {
         Transform root = Build.Canvas("Credits").transform;
+        Build.Add<BAppEventListener>("AppEventListener", root);
         GameObject scroll = Build.Ui("CreditScroll", root, 1080, 2048);
         scroll.AddComponent<BCreditsScene>();
         BCreditTextScroll text = scroll.AddComponent<BCreditTextScroll>();
@@ -171,6 +186,7 @@ public static class BootScenes
     private static void instructions()
     {
         Transform root = Build.Canvas(Instructions).transform;
+        Build.Add<BAppEventListener>("AppEventListener", root);
         Build.Image("HowToPlay", root);
         BInstructionsScene scene = Build.Add<BInstructionsScene>("InstructionsScene", root);
         scene.FullScreenNextButton = fullScreenButton("Next", root, scene, "ProgressToNextScene", false);

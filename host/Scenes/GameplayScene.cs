@@ -252,7 +252,9 @@ public static class GameplayScene
         Build.Text("PrizeRemainingText", remaining.transform);
         Build.Set(results, "prizeRemainingBlock", remaining);
         Build.Set(results, "prizeAvailableBlock", Build.Text("PrizeAvailable", prize.transform, "Prize Machine!", false).gameObject);
-        Build.Set(results, "coinCount", Build.Text("ResultsCoins", c));
+        TextMeshProUGUI coins = Build.Text("ResultsCoins", Build.Ui("ResultsCoinBadge", c).transform);
+        Build.Set(results, "coinCount", coins);
+        Build.Set(Build.Add<BCoinUI>("ResultsCoinUI", c), "coinCount", coins);
         Build.Set(results, "scoreCount", Build.Text("ResultsScore", c));
         Build.Set(results, "bestScoreCount", Build.Text("ResultsBest", c));
         Build.Set(results, "charNameText", Build.Text("CharacterName", c));

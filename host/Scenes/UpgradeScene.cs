@@ -15,6 +15,7 @@ public static class UpgradeScene
     private static void build()
     {
         Transform root = Build.Canvas("Canvas").transform;
+        Build.Add<BAppEventListener>("AppEventListener", root);
         BUpgradeOverlay upgrade = Build.Add<BUpgradeOverlay>("UpgradeOverlay", root);
         TextMeshProUGUI coins = Build.Text("Coins", Build.Ui("CoinCounter", root).transform);
         Build.Set(upgrade, "goldCount", coins);
