@@ -4,11 +4,13 @@ using UnityEngine;
 /// <summary>
 /// Base of every enemy; sits on layer "Enemy" next to the enemy's Rigidbody2D and collider. It walks
 /// at moveSpeed toward its target (PlayerManager.DecoyHandle while there is one, else the player)
-/// when the target is on its floor within sightRange, and hurts the player it touches, except
-/// during the player's dash or the rebound after it. TakeDamage lowers health and pushes the enemy
+/// when the target is on its floor within sightRange (from then on it has seen the player), and
+/// hurts the player it touches, except during the player's dash or the rebound after it, or while
+/// the player falls with Fall With Style. A dash over its head with Stun Dash freezes it for a
+/// while. TakeDamage lowers health and pushes the enemy
 /// along the knockback (further, with a Line of Fire box that hits other enemies, with that perk);
-/// at 0 health the enemy dies: a poof, the Bomb Punch explosion and Pickpocket coins with those
-/// perks, then it is destroyed. The dash hitbox does the scoring.
+/// at 0 health the enemy dies: a poof, the Bomb Punch explosion, Pickpocket coins and a Fangs heart
+/// with those perks, then it is destroyed. The dash hitbox does the scoring.
 /// </summary>
 public class BBaseEnemyAgent : MonoBehaviour
 {
@@ -21,6 +23,9 @@ public class BBaseEnemyAgent : MonoBehaviour
 
     protected Rigidbody2D rb;
     private float knockbackLeft;
+    protected float stunLeft;
+
+    public bool HasSeenPlayer { get; private set; }
 
     public int Health
     {
@@ -62,10 +67,26 @@ public class BBaseEnemyAgent : MonoBehaviour
             return;
         }
 
+        BPlayerAgent player = PlayerManager.PlayerHandle;
+        Bounds head = GetComponent<Collider2D>().bounds;
+        if (BDashDamage.InDash && player != null && PlayerManager.IsPerkEquipped(Perk.Feint) && Mathf.Abs(player.transform.position.x - transform.position.x) < head.extents.x
+            && player.transform.position.y >= head.max.y && player.transform.position.y < head.max.y + 2f * BLevelGenerator.WorldSpacePerBlock)
+        {
+            stunLeft = DesignValues.PerkValues.StunDashTime;
+        }
+
+        if (stunLeft > 0f)
+        {
+            stunLeft -= Time.fixedDeltaTime;
+            rb.velocity = new Vector2(0f, rb.velocity.y);
+            return;
+        }
+
         Transform aim = Target;
         float dx = aim != null ? aim.position.x - transform.position.x : 0f;
         bool chase = aim != null && Mathf.Abs(aim.position.y - transform.position.y) < 1f && Mathf.Abs(dx) < sightRange && Mathf.Abs(dx) > 0.1f;
         rb.velocity = new Vector2(chase ? Mathf.Sign(dx) * moveSpeed : 0f, rb.velocity.y);
+        HasSeenPlayer |= chase;
     }
 
     private void OnCollisionEnter2D(Collision2D _collision)
@@ -76,7 +97,7 @@ public class BBaseEnemyAgent : MonoBehaviour
     private void OnCollisionStay2D(Collision2D _collision)
     {
         BPlayerAgent player = _collision.gameObject.GetComponentInParent<BPlayerAgent>();
-        if (player == null || IsDead || BDashDamage.InDash || BCharacterMove.InRebound)
+        if (player == null || IsDead || BDashDamage.InDash || BCharacterMove.InRebound || (BCharacterMove.IsFalling && PlayerManager.IsPerkEquipped(Perk.FallWithStyle)))
         {
             return;
         }
@@ -118,6 +139,11 @@ public class BBaseEnemyAgent : MonoBehaviour
         if (PlayerManager.IsPerkEquipped(Perk.Pickpocket) && Random.value < 0.3f)
         {
             BEffectsPool.DropCoinsAtLocation(transform.position, 1);
+        }
+
+        if (PlayerManager.IsPerkEquipped(Perk.Fangs) && PlayerManager.PlayerHandle != null && Random.value < DesignValues.PerkValues.FangsHealChance)
+        {
+            PlayerManager.PlayerHandle.Heal(1);
         }
 
         Destroy(gameObject);

@@ -139,6 +139,19 @@ public class BCharacterMove : MonoBehaviour
         }
     }
 
+    public static bool IsFalling
+    {
+        get
+        {
+            if (instance != null)
+            {
+                return instance.isFalling;
+            }
+
+            return false;
+        }
+    }
+
     void Awake()
     {
         instance = this;

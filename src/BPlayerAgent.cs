@@ -7,7 +7,8 @@ using UnityEngine;
 /// Max health is the character's base health pips plus the bought ones; health carries over
 /// between stages through PlayerManager.PlayerHealthProxy. Every change of health is reported
 /// through HandlePlayerHealthChange. Taking damage stops the game for a moment (hit-stop) and gives
-/// a short invulnerability. The last heart is saved once per run by Halo, or turned into Final
+/// a short invulnerability (longer with Regroup); Lifeblood heals a heart every HealthRegenTime
+/// seconds of the run. The last heart is saved once per run by Halo, or turned into Final
 /// Burn's combo. Death offers the revive ad when AdManager's counters allow, else opens the results.
 /// </summary>
 public class BPlayerAgent : MonoBehaviour
@@ -36,6 +37,7 @@ public class BPlayerAgent : MonoBehaviour
     private float invulnerableTimeLeft;
     private float knockbackTimeLeft;
     private bool hasShield;
+    private static float regenTimeLeft;
 
     public int Health { get; private set; }
     public int MaxHealth { get; private set; }
@@ -89,6 +91,11 @@ public class BPlayerAgent : MonoBehaviour
         MaxHealth = System.Math.Max(1, PlayerManager.CurrentBaseStat[StatType.Health] + PlayerManager.CurrentAcquiredStat[StatType.Health]);
         // A proxy of -1 means a fresh run; otherwise the health left at the end of the last stage.
         int carried = PlayerManager.PlayerHealthProxy;
+        if (carried <= 0)
+        {
+            regenTimeLeft = DesignValues.PerkValues.HealthRegenTime;
+        }
+
         setHealth(carried > 0 ? System.Math.Min(carried, MaxHealth) : MaxHealth);
 
         if (PlayerManager.CanUseGear(Gear.Shield))
@@ -112,6 +119,16 @@ public class BPlayerAgent : MonoBehaviour
         if (knockbackTimeLeft > 0f)
         {
             knockbackTimeLeft -= Time.deltaTime;
+        }
+
+        if (PlayerManager.IsPerkEquipped(Perk.HealthRegen) && !IsDead)
+        {
+            regenTimeLeft -= Time.deltaTime;
+            if (regenTimeLeft <= 0f)
+            {
+                regenTimeLeft += DesignValues.PerkValues.HealthRegenTime;
+                Heal(1);
+            }
         }
     }
 
@@ -236,7 +253,8 @@ public class BPlayerAgent : MonoBehaviour
     /// </summary>
     public void MakePlayerInvulnerableTimed(bool _afterDamage)
     {
-        float time = _afterDamage ? damageInvulnerableTime : timedInvulnerableTime;
+        float time = !_afterDamage ? timedInvulnerableTime
+            : PlayerManager.IsPerkEquipped(Perk.Regroup) ? DesignValues.PerkValues.RegroupInvulnerableTime : damageInvulnerableTime;
         invulnerableTimeLeft = Mathf.Max(invulnerableTimeLeft, time);
     }
 

@@ -6,9 +6,11 @@ using UnityEngine;
 /// <summary>
 /// Hitbox the player deals damage with while dashing (a trigger in the player's children). Each
 /// enemy it touches during a dash is hit once: it takes the player's strength (plus one with the
-/// Hammer) as damage and a knockback along the facing, the hit and a kill score, the first hit of
-/// a dash (every hit with Multi-Hit) fills the combo meter, and BCharacterMove is told to stop the
-/// dash (onDashHitEnemy). Touching solid level geometry tells it onDashHitWall. BCharacterMove
+/// Hammer; more with Sneak Attack on an enemy that has not seen the player, and in Quick Reflexes'
+/// reflex mode) as damage and a knockback along the facing, the hit and a kill score, the first hit
+/// of a dash (every hit with Multi-Hit) fills the combo meter (a reflex-mode kill twice over; a dash
+/// started out of a rebound only with Rebounder), and BCharacterMove is told to stop the dash
+/// (onDashHitEnemy). Touching solid level geometry tells it onDashHitWall. BCharacterMove
 /// hands it the running dash tween (with the Tipper perk) so damage grows with the dash's progress
 /// past its first quarter, and clears it after the cooldown.
 /// </summary>
@@ -19,6 +21,19 @@ public class BPlayerDealDamageHitbox : MonoBehaviour
     private readonly List<BBaseEnemyAgent> hitThisDash = new List<BBaseEnemyAgent>();
 
     public Tween DashTween { get; set; }
+
+    private bool dashFromRebound;
+
+    /// <summary>
+    /// Notes, until a dash starts, whether the player is rebounding; the dash then kills the rebound.
+    /// </summary>
+    private void Update()
+    {
+        if (!BDashDamage.InDash)
+        {
+            dashFromRebound = BCharacterMove.InRebound;
+        }
+    }
 
     /// <summary>
     /// Broadcast by BCharacterMove when a dash starts.
@@ -62,23 +77,23 @@ public class BPlayerDealDamageHitbox : MonoBehaviour
 
         hitThisDash.Add(enemy);
         float facing = Mathf.Sign(transform.lossyScale.x);
-        enemy.TakeDamage(damage(), new Vector2(knockback.x * facing, knockback.y));
+        enemy.TakeDamage(damage(enemy), new Vector2(knockback.x * facing, knockback.y));
         PlayerManager.IncreaseScoreForEnemyDamage();
         if (enemy.IsDead)
         {
             PlayerManager.IncreaseScoreForEnemyKill();
         }
 
-        if (hitThisDash.Count == 1 || PlayerManager.IsPerkEquipped(Perk.MultiHit))
+        if ((hitThisDash.Count == 1 || PlayerManager.IsPerkEquipped(Perk.MultiHit)) && (!dashFromRebound || PlayerManager.IsPerkEquipped(Perk.Rebounder)))
         {
-            BComboMeter.IncrementComboMeter(1f);
+            BComboMeter.IncrementComboMeter(BCharacterMove.InReflexMode && enemy.IsDead ? 2f : 1f);
         }
 
         BEffectsPool.CreateRandomHitSpineEffect(_other.bounds.center);
         SendMessageUpwards("onDashHitEnemy");
     }
 
-    private int damage()
+    private int damage(BBaseEnemyAgent _enemy)
     {
         float strength = PlayerManager.CurrentBaseStat.Strength + PlayerManager.CurrentAcquiredStat.Strength;
         if (PlayerManager.CanUseGear(Gear.Hammer))
@@ -89,6 +104,16 @@ public class BPlayerDealDamageHitbox : MonoBehaviour
         if (DashTween != null)
         {
             strength *= 1f + Mathf.Max(0f, DashTween.ElapsedPercentage() - 0.25f);
+        }
+
+        if (PlayerManager.IsPerkEquipped(Perk.SneakAttack) && !_enemy.HasSeenPlayer)
+        {
+            strength *= 1f + DesignValues.PerkValues.SneakAttackBonus;
+        }
+
+        if (BCharacterMove.InReflexMode)
+        {
+            strength *= 1f + DesignValues.PerkValues.QuickReflexesBonus;
         }
 
         return Mathf.RoundToInt(strength);

@@ -18,7 +18,7 @@ public class BSlimePileAgent : BBaseEnemyAgent
 
         cooldown -= Time.fixedDeltaTime;
         Transform aim = Target;
-        if (cooldown <= 0f && aim != null && Mathf.Abs(aim.position.y - transform.position.y) < 1f && Mathf.Abs(aim.position.x - transform.position.x) < sightRange)
+        if (cooldown <= 0f && stunLeft <= 0f && aim != null && Mathf.Abs(aim.position.y - transform.position.y) < 1f && Mathf.Abs(aim.position.x - transform.position.x) < sightRange)
         {
             cooldown = throwInterval;
             BEffectsPool.CreateSlimeProjectile(transform.position, aim.position);

@@ -5,7 +5,9 @@ using UnityEngine;
 /// A pooled enemy projectile (slime blobs and turret shots). BEffectsPool sets handle (the pool),
 /// launches it through rb and sets Damage. Touching the player deals Damage, pushing the player
 /// along the shot's direction; the projectile goes back to its pool when it hits the player or
-/// anything solid, or after lifetime seconds.
+/// anything solid, or after lifetime seconds. A player dashing into it with Return Fire sends it
+/// back as the player's own shot: it then hurts the enemy it meets, and breaks a turret as any
+/// player projectile does.
 /// </summary>
 public class BSlimeProjectile : MonoBehaviour
 {
@@ -15,6 +17,7 @@ public class BSlimeProjectile : MonoBehaviour
 
     [SerializeField] private float lifetime = 3f;
     private float timeLeft;
+    private bool returned;
 
     private void Awake()
     {
@@ -27,6 +30,7 @@ public class BSlimeProjectile : MonoBehaviour
     private void OnEnable()
     {
         timeLeft = lifetime;
+        returned = false;
     }
 
     private void Update()
@@ -44,7 +48,7 @@ public class BSlimeProjectile : MonoBehaviour
     /// </summary>
     private void OnTriggerEnter2D(Collider2D _other)
     {
-        if (hitPlayer(_other))
+        if (hit(_other))
         {
             release();
         }
@@ -52,15 +56,39 @@ public class BSlimeProjectile : MonoBehaviour
 
     private void OnCollisionEnter2D(Collision2D _collision)
     {
-        hitPlayer(_collision.gameObject.transform);
-        release();
+        if (hit(_collision.gameObject.transform) || _collision.gameObject.GetComponentInParent<BPlayerAgent>() == null)
+        {
+            release();
+        }
     }
 
-    private bool hitPlayer(Component _other)
+    /// <summary>
+    /// Deals the shot's damage to the player, or once returned to an enemy. Returns whether it hit.
+    /// </summary>
+    private bool hit(Component _other)
     {
+        if (returned)
+        {
+            BBaseEnemyAgent enemy = _other.GetComponentInParent<BBaseEnemyAgent>();
+            if (enemy != null)
+            {
+                enemy.TakeDamage(Damage, rb.velocity.normalized);
+            }
+
+            return enemy != null;
+        }
+
         BPlayerAgent player = _other.GetComponentInParent<BPlayerAgent>();
         if (player == null)
         {
+            return false;
+        }
+
+        if (BDashDamage.InDash && PlayerManager.IsPerkEquipped(Perk.ReturnFire))
+        {
+            returned = true;
+            rb.velocity = -rb.velocity;
+            gameObject.layer = LayerMask.NameToLayer("PlayerProjectile");
             return false;
         }
 

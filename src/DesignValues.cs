@@ -79,6 +79,41 @@ public static class DesignValues
         /// Coins a destroyed turret drops with Hack: 2 to 4.
         /// </summary>
         public static readonly RandomRangedValue HackCoinDrop = new RandomRangedValue(2, 4);
+
+        /// <summary>
+        /// Sneak Attack's bonus damage to an enemy that has not seen the player yet.
+        /// </summary>
+        public static readonly float SneakAttackBonus = 0.15f;
+
+        /// <summary>
+        /// Quick Reflexes' bonus damage while in reflex mode.
+        /// </summary>
+        public static readonly float QuickReflexesBonus = 0.2f;
+
+        /// <summary>
+        /// Healthcare's chance that a coin gives a heart back.
+        /// </summary>
+        public static readonly float HealthcareHealChance = 0.03f;
+
+        /// <summary>
+        /// Fangs' chance that a defeated enemy gives a heart back.
+        /// </summary>
+        public static readonly float FangsHealChance = 0.05f;
+
+        /// <summary>
+        /// Lifeblood regenerates a heart every this many seconds of the run.
+        /// </summary>
+        public static readonly float HealthRegenTime = 100f;
+
+        /// <summary>
+        /// Seconds an enemy stays frozen after a Stun Dash over its head.
+        /// </summary>
+        public static readonly float StunDashTime = 2f;
+
+        /// <summary>
+        /// Seconds of invulnerability after damage with Regroup (1 without).
+        /// </summary>
+        public static readonly float RegroupInvulnerableTime = 2f;
     }
 
     public static class Gears

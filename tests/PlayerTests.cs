@@ -60,6 +60,17 @@ public class PlayerTests : System.IDisposable
         return Object.Instantiate(prefab, new Vector3(_x, -3.5f, 0f), Quaternion.identity).GetComponent<BBaseEnemyAgent>();
     }
 
+    private static GameObject coin(float _x)
+    {
+        GameObject prefab = Object.FindObjectOfType<tk2dTileMap>().data.tilePrefabs[Generator.CurrentIDSet.CoinID];
+        return Object.Instantiate(prefab, new Vector3(_x, -3.5f, 0f), Quaternion.identity);
+    }
+
+    private static float combo
+    {
+        get { return Object.FindObjectOfType<BComboMeter>().GetComponentInChildren<Slider>().value; }
+    }
+
     private static void die()
     {
         player.TakeDamage(player.Health, Vector2.zero);
@@ -255,7 +266,149 @@ public class PlayerTests : System.IDisposable
     }
 
     [Fact]
-    public void AHitGivesAMomentOfInvulnerabilityAndAShieldTakesOneHit()
+    public void CoinsInTheAttractReachComeToThePlayerAndPerksAddToThemWhenTaken()
+    {
+        play();
+        GameObject near = coin(x + 1.2f);
+        GameObject far = coin(x - 2f);
+        HostGame.Wait(0.5f);
+        Assert.True(near == null && far != null);
+        Assert.Equal(1u, PlayerManager.CoinCount);
+
+        PlayerManager.EquipPerk(Perk.AggressiveFunds);
+        coin(x + 2.5f);
+        HostGame.Down("Dash");
+        HostGame.Wait(0.5f);
+        Assert.Equal(3u, PlayerManager.CoinCount);
+
+        player.TakeDamage(2, Vector2.zero);
+        PlayerManager.EquipPerk(Perk.Healthcare);
+        for (int i = 0; i < 100; i++)
+        {
+            coin(x);
+        }
+
+        HostGame.Wait(0.2f);
+        Assert.Equal(103u, PlayerManager.CoinCount);
+        Assert.InRange(player.Health, 2, 3);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void DashDamageGrowsWithSneakAttackAndQuickReflexesAndOnlyRebounderLetsAReboundDashFillTheCombo()
+    {
+        play();
+        PlayerManager.CurrentBaseStat = new BaseStats(3, 4, 2, 2, 2);
+        PlayerManager.EquipPerk(Perk.SneakAttack);
+        BBaseEnemyAgent unseen = enemy(EnemyType.Bughead, x + 2.5f);
+        Build.Set(unseen, "health", 20);
+        Build.Set(unseen, "sightRange", 0f);
+        HostGame.Down("Dash");
+        HostGame.Wait(0.1f);
+        Assert.Equal(15, unseen.Health);
+        Object.Destroy(unseen.gameObject);
+        HostGame.Wait(1f);
+
+        // A dash out of the rebound after a hit: its hit counts for the combo only with Rebounder.
+        float reboundDash()
+        {
+            BBaseEnemyAgent first = enemy(EnemyType.KaratePigeon, x + 2.5f);
+            HostGame.Down("Dash");
+            HostGame.Wait(0.2f);
+            Assert.True(BCharacterMove.InRebound);
+            float before = combo;
+            BBaseEnemyAgent seen = enemy(EnemyType.KaratePigeon, x + 1.5f);
+            Build.Set(seen, "health", 20);
+            HostGame.Down("Dash");
+            HostGame.Wait(0.1f);
+            Assert.Equal(16, seen.Health);
+            float gain = combo - before;
+            Object.Destroy(seen.gameObject);
+            HostGame.Wait(1f);
+            return gain;
+        }
+
+        Assert.True(reboundDash() <= 0f);
+        PlayerManager.EquipPerk(Perk.Rebounder);
+        Assert.True(reboundDash() > 0f);
+
+        // Landing on a floor starts the reflex time: a kill in it counts double for the combo.
+        PlayerManager.EquipPerk(Perk.QuickReflexes);
+        BBaseEnemyAgent foe = enemy(EnemyType.Robit, x + 2.5f);
+        Build.Set(foe, "health", 5);
+        typeof(BCharacterMove).GetField("isFalling", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(player.GetComponent<BCharacterMove>(), true);
+        HostGame.Wait(0.1f);
+        Assert.True(BCharacterMove.InReflexMode);
+        float before = combo;
+        HostGame.Down("Dash");
+        HostGame.Wait(0.3f);
+        Assert.True(foe == null);
+        Assert.InRange(combo - before, 1.8f / 35f, 2.2f / 35f);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void EnemiesFreezeUnderAStunDashSpareAPlayerFallingWithStyleAndMayGiveFangsHearts()
+    {
+        play();
+        PlayerManager.EquipPerk(Perk.Feint);
+        BBaseEnemyAgent foe = enemy(EnemyType.KaratePigeon, x + 2.5f);
+        player.GetComponent<Rigidbody2D>().position = new Vector2(x, -2.9f);
+        HostGame.Down("Dash");
+        HostGame.Wait(0.5f);
+        float stunnedAt = foe.transform.position.x;
+        HostGame.Wait(1f);
+        Assert.Equal(stunnedAt, foe.transform.position.x, 2);
+        Assert.Equal(3, player.Health);
+        Object.Destroy(foe.gameObject);
+
+        PlayerManager.EquipPerk(Perk.FallWithStyle);
+        HostGame.Down("Right");
+        for (int i = 0; i < 120 && (foe == null || foe.IsDead); i++)
+        {
+            Engine.Frame();
+            if (player.transform.position.y < -5.5f && foe == null)
+            {
+                foe = enemy(EnemyType.Ghost, x);
+                foe.transform.position = player.transform.position + Vector3.down * 1.2f;
+            }
+        }
+
+        HostGame.Up("Right");
+        HostGame.Wait(1f);
+        Assert.True(player.transform.position.y > foe.transform.position.y);
+        Assert.Equal(3, player.Health);
+
+        player.TakeDamage(2, Vector2.zero);
+        PlayerManager.EquipPerk(Perk.Fangs);
+        for (int i = 0; i < 100; i++)
+        {
+            enemy(EnemyType.Ghost, x + 3f).TakeDamage(5, Vector2.zero);
+        }
+
+        Assert.InRange(player.Health, 2, 3);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ReturnFireSendsAShotDashedIntoBackAtTheEnemies()
+    {
+        play();
+        PlayerManager.EquipPerk(Perk.ReturnFire);
+        HostGame.Down("Left");
+        HostGame.Wait(0.1f);
+        HostGame.Up("Left");
+        BBaseEnemyAgent foe = enemy(EnemyType.SlimePile, x - 5f);
+        BEffectsPool.CreateTurretProjectile(new Vector3(x - 2.5f, -3.4f, 0f), -1);
+        HostGame.Down("Dash");
+        HostGame.Wait(1f);
+        Assert.Equal(3, player.Health);
+        Assert.True(foe == null);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AHitGivesAMomentOfInvulnerabilityLongerWithRegroupAShieldTakesOneHitAndLifebloodHeals()
     {
         play();
         PlayerManager.UnlockGear(Gear.Shield);
@@ -266,9 +419,18 @@ public class PlayerTests : System.IDisposable
         player.TakeDamage(1, Vector2.left);
         player.TakeDamage(1, Vector2.left);
         Assert.Equal(2, player.Health);
+
+        // Regroup keeps the invulnerability longer; Lifeblood heals a heart each 100 s of the run.
+        PlayerManager.EquipPerk(Perk.Regroup);
+        PlayerManager.EquipPerk(Perk.HealthRegen);
         HostGame.Wait(1.2f);
         player.TakeDamage(1, Vector2.left);
         Assert.Equal(1, player.Health);
+        HostGame.Wait(1.2f);
+        player.TakeDamage(1, Vector2.left);
+        Assert.Equal(1, player.Health);
+        HostGame.Wait(100f);
+        Assert.Equal(2, player.Health);
         Assert.Empty(Engine.Exceptions);
     }
 

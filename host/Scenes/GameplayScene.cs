@@ -150,7 +150,7 @@ public static class GameplayScene
         GameObject go = Build.Go(_name);
         go.AddComponent<Rigidbody2D>().gravityScale = _gravity;
         go.AddComponent<BSlimeProjectile>();
-        BoxCollider2D box = Build.Add<BoxCollider2D>("Collider", go.transform);
+        BoxCollider2D box = go.AddComponent<BoxCollider2D>();
         box.size = new Vector2(0.4f, 0.4f);
         box.isTrigger = true;
         return go;
