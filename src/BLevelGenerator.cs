@@ -5,8 +5,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// Level generator. A frame after the scene starts (once BDifficultyManager has its numbers) it
-/// builds the stage into levelMap: the start chunk, or the tutorial chunk TutorialChunkData still asks
+/// Level generator. A frame after the scene starts (once BDifficultyManager has its numbers, and at
+/// the start of a run once the unlocked warps have been offered) it builds the stage into levelMap: the start chunk, or the tutorial chunk TutorialChunkData still asks
 /// for, on top, then baseChunkCount plus BDifficultyManager.ChunkModifier chunks of the current
 /// environment, each picked by Weight among those whose gap IsSafe below the one above, then a closed
 /// floor. Chunk maps hold ids inside an environment's block; they are copied in with
@@ -66,8 +66,42 @@ public class BLevelGenerator : MonoBehaviour
     private IEnumerator Start()
     {
         yield return null;
+        yield return StartCoroutine(offerWarp());
         buildStage();
         LevelLoaded = true;
+    }
+
+    /// <summary>
+    /// At the start of a run (stage 1-1, outside the tutorial) each unlocked warp is offered in turn,
+    /// the Junkyard first, with the game stopped; Confirm jumps there before the stage is built.
+    /// </summary>
+    private IEnumerator offerWarp()
+    {
+        if (EnvironmentManager.Environment != 0 || EnvironmentManager.Level != 0 || BTutorialManager.InTutorial)
+        {
+            yield break;
+        }
+
+        EnvironmentManager.EnvironmentType[] warps = { EnvironmentManager.EnvironmentType.Junkyard, EnvironmentManager.EnvironmentType.Beach };
+        bool[] unlocked = { BLevelProgress.CanWarpToJunkyard, BLevelProgress.CanWarpToBeach };
+        for (int i = 0; i < warps.Length && EnvironmentManager.Environment == 0; i++)
+        {
+            bool answered = false;
+            EnvironmentManager.EnvironmentType warp = warps[i];
+            if (!unlocked[i] || !BGenericConfirmOverlay.SpawnConfirm("Warp", "Do you want to warp directly to the " + warp + "?", "Warp",
+                () => { answered = true; EnvironmentManager.JumpToEnvironment(warp); }, () => answered = true))
+            {
+                continue;
+            }
+
+            Time.timeScale = 0f;
+            while (!answered || BGenericConfirmOverlay.Instance.gameObject.activeSelf)
+            {
+                yield return null;
+            }
+
+            Time.timeScale = 1f;
+        }
     }
 
     private void OnDestroy()

@@ -286,6 +286,33 @@ public class StageTests : IDisposable
     }
 
     [Fact]
+    public void ARunStartedWithTheBeachWarpAsksAndConfirmBuildsTheBeachCancelTheForest()
+    {
+        play();
+        BTutorialManager.InTutorial = false;
+        foreach (bool? warp in new bool?[] { null, false, true })
+        {
+            BLevelProgress.CanWarpToBeach = warp != null;
+            EnvironmentManager.Reset();
+            SceneManager.LoadScene("Gameplay");
+            HostGame.Wait(0.5f);
+            Assert.Equal(warp != null, shown("ConfirmOverlay"));
+            if (warp != null)
+            {
+                Assert.Equal("Do you want to warp directly to the Beach?", text("ConfirmBody"));
+                Assert.True(HostGame.Tap(warp.Value ? "Confirm" : "Cancel"));
+                HostGame.Wait(1.5f);
+            }
+
+            Assert.Same(warp == true ? TileIDSet.Beach : TileIDSet.Vegas, Generator.CurrentIDSet);
+        }
+
+        reachBottom();
+        Assert.Equal("Stage 2-1 Cleared!", text("StageCleared"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void ReachingTheBottomOffersPerksWithAnAdRerollEquipsTheChoiceAndAfterThreeStagesTheEnvironmentChanges()
     {
         play();
