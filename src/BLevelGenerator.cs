@@ -6,10 +6,10 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Level generator. A frame after the scene starts (once BDifficultyManager has its numbers, and at
-/// the start of a run once the unlocked warps have been offered) it builds the stage into levelMap: the start chunk, or the tutorial chunk TutorialChunkData still asks
-/// for, on top, then baseChunkCount plus BDifficultyManager.ChunkModifier chunks of the current
-/// environment, each picked by Weight among those whose gap IsSafe below the one above, then a closed
-/// floor. Chunk maps hold ids inside an environment's block; they are copied in with
+/// the start of a run once the unlocked warps have been offered) it builds the stage into levelMap:
+/// the start chunk, or the tutorial chunk TutorialChunkData still asks for, on top, then
+/// baseChunkCount plus BDifficultyManager.ChunkModifier chunks of the current environment, each
+/// picked by Weight among those whose gap IsSafe below the one above, then a closed floor. Chunk maps hold ids inside an environment's block; they are copied in with
 /// Generator.CurrentIDSet's BaseID added. The Generator helpers then fill the stage (turrets, enemies
 /// drawn by BDifficultyManager, brick walls in Hammer chunks when the Hammer can be used, coins,
 /// dressing, spikes, secret transitions), the map is built and its collision edges made.
