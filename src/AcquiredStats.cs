@@ -1,5 +1,3 @@
-// Per-character progression (level, XP, stat points, bought stat pips); PlayerManager owns one per
-// character and saves them with BinaryFormatter.
 using System;
 using UnityEngine;
 
@@ -8,6 +6,7 @@ using UnityEngine;
 /// XPPerLevel times the current level (100 XP at level 1, 200 at level 2 ...). Every level gained grants
 /// StatPointsPerLevel stat points, and a point buys one extra pip of a stat, up to MaxAcquiredPerStat per
 /// stat. The cap is the level where every pip of every stat can be bought: 1 + 5 stats x 3 pips = 16.
+/// PlayerManager owns one per character and saves them with BinaryFormatter.
 /// </summary>
 [Serializable]
 public class AcquiredStats

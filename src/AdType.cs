@@ -1,7 +1,6 @@
-// The ad slot kinds (game enum) of FreewheelManager.RequestAd: Interstitial = loading ad, Preroll = preroll ad.
-
 /// <summary>
 /// Kind of video ad to request.
+/// FreewheelManager.RequestAd takes it: Interstitial = loading ad, Preroll = preroll ad.
 /// </summary>
 public enum AdType
 {

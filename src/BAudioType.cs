@@ -1,4 +1,3 @@
-// BAudioType: tag component that says whether an audio object plays music or sound effects.
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-// BBaseEnemyAgent: the enemies (one prefab per EnemyType): health, chasing, contact damage, knockback and death.
 using UnityEngine;
 
 /// <summary>
@@ -11,6 +10,7 @@ using UnityEngine;
 /// along the knockback (further, with a Line of Fire box that hits other enemies, with that perk);
 /// at 0 health the enemy dies: a poof, the Bomb Punch explosion, Pickpocket coins and a Fangs heart
 /// with those perks, then it is destroyed. The dash hitbox does the scoring.
+/// There is one enemy prefab per EnemyType.
 /// </summary>
 public class BBaseEnemyAgent : MonoBehaviour
 {
@@ -68,9 +68,7 @@ public class BBaseEnemyAgent : MonoBehaviour
         }
 
         BPlayerAgent player = PlayerManager.PlayerHandle;
-        Bounds head = GetComponent<Collider2D>().bounds;
-        if (BDashDamage.InDash && player != null && PlayerManager.IsPerkEquipped(Perk.Feint) && Mathf.Abs(player.transform.position.x - transform.position.x) < head.extents.x
-            && player.transform.position.y >= head.max.y && player.transform.position.y < head.max.y + 2f * BLevelGenerator.WorldSpacePerBlock)
+        if (BDashDamage.InDash && player != null && PlayerManager.IsPerkEquipped(Perk.Feint) && isOverHead(player.transform.position))
         {
             stunLeft = DesignValues.PerkValues.StunDashTime;
         }
@@ -87,6 +85,15 @@ public class BBaseEnemyAgent : MonoBehaviour
         bool chase = aim != null && Mathf.Abs(aim.position.y - transform.position.y) < 1f && Mathf.Abs(dx) < sightRange && Mathf.Abs(dx) > 0.1f;
         rb.velocity = new Vector2(chase ? Mathf.Sign(dx) * moveSpeed : 0f, rb.velocity.y);
         HasSeenPlayer |= chase;
+    }
+
+    /// <summary>
+    /// Whether _point is above the enemy's width, at most two blocks over its top.
+    /// </summary>
+    private bool isOverHead(Vector3 _point)
+    {
+        Bounds body = GetComponent<Collider2D>().bounds;
+        return Mathf.Abs(_point.x - body.center.x) < body.extents.x && _point.y >= body.max.y && _point.y < body.max.y + 2f * BLevelGenerator.WorldSpacePerBlock;
     }
 
     private void OnCollisionEnter2D(Collision2D _collision)

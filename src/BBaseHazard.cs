@@ -1,4 +1,3 @@
-// BBaseHazard: base class of the level hazards (spikes).
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-// BBombExplode: the Bomb Punch perk's pooled explosion.
 using System.Collections;
 using UnityEngine;
 

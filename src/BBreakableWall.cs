@@ -1,4 +1,3 @@
-// BBreakableWall: a wall tile a dash breaks (a brick wall with the Hammer, a switch door with any dash).
 using UnityEngine;
 
 /// <summary>

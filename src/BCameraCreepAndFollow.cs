@@ -1,4 +1,3 @@
-// BCameraCreepAndFollow: the gameplay camera that scrolls down on its own ("creep") and follows a falling player.
 using UnityEngine;
 
 /// <summary>

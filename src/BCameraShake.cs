@@ -1,4 +1,3 @@
-// BCameraShake: scene singleton that shakes the camera.
 using DG.Tweening;
 using UnityEngine;
 
@@ -7,6 +6,7 @@ using UnityEngine;
 /// x and y, fading to nothing over the duration. The offset is added to and removed from
 /// localPosition step by step, so other scripts may move the camera during a shake. A new shake
 /// replaces a running one.
+/// It is a scene singleton.
 /// </summary>
 public class BCameraShake : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-// BCoin: a coin in the level or a secret room.
 using UnityEngine;
 
 /// <summary>
@@ -6,6 +5,7 @@ using UnityEngine;
 /// (doubled during a dash with Aggressive Funds, and Healthcare may give a heart back) and the coin
 /// goes away. A coin within the player's Attract reach (attractRangePerPip for each base and
 /// bought Attract pip) moves to the player.
+/// It sits in the level or in a secret room.
 /// </summary>
 public class BCoin : MonoBehaviour
 {

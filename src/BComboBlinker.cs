@@ -1,4 +1,3 @@
-// BComboBlinker: blink effect added to the player at runtime (combo mode).
 using System.Collections.Generic;
 using Spine.Unity;
 using UnityEngine;
@@ -7,6 +6,7 @@ using UnityEngine;
 /// Makes a GameObject blink: every blinkInterval seconds the renderers that were on are switched off
 /// and back on, and its Spine skeletons are dimmed and restored to white. It stops after the given duration (-1 =
 /// until Stop) and then shows the object again and removes itself.
+/// It is added to the player at runtime (combo mode).
 /// </summary>
 public class BComboBlinker : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-// BConveyorBelt: a conveyor belt tile that carries the player standing on it.
 using UnityEngine;
 
 /// <summary>

@@ -1,9 +1,9 @@
-// BDashDamage: tracks whether the player is mid-dash (a dash breaks turrets).
 using UnityEngine;
 
 /// <summary>
 /// Sits on the player root next to BCharacterMove and listens to its dash messages: InDash is true
 /// from "onDashStarted" until "onDashEnded".
+/// Turrets read it, since a dash breaks them.
 /// </summary>
 public class BDashDamage : MonoBehaviour
 {

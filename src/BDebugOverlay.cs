@@ -1,4 +1,3 @@
-// BDebugOverlay: debug menu overlay and its cheat flags.
 using DG.Tweening;
 using TMPro;
 using UnityEngine;

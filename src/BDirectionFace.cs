@@ -1,4 +1,3 @@
-// BDirectionFace: which way the player faces; flips the player by its x scale.
 using UnityEngine;
 
 /// <summary>

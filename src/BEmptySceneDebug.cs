@@ -1,4 +1,3 @@
-// BEmptySceneDebug: scene-change helper used by the overlays (static API).
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -1,4 +1,3 @@
-// BEnvironmentSwitcher: swaps the level background for the secret-room background (static API).
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-// BGearPickup: the gear prize of the secret_Gear room.
 using System.Linq;
 using UnityEngine;
 
@@ -6,6 +5,7 @@ using UnityEngine;
 /// The gear in a gear secret room. Touching it unlocks a gear the player does not own yet
 /// (PlayerManager.UnlockGear, saved) and shows it with BGearAcquiredOverlay.LaunchDialog, which
 /// pauses the game until Equip Now or Close; the player stays frozen until then.
+/// The gear secret room is secret_Gear.
 /// </summary>
 public class BGearPickup : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-// BGroundedState: whether the player stands on ground or touches a wall, from short box casts.
 using UnityEngine;
 
 /// <summary>

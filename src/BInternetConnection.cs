@@ -1,4 +1,3 @@
-// Connectivity check run as a coroutine before the game talks to its web services.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -6,6 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Tells whether the device has a network, from the device's reachability setting.
 /// Callers start it with StartCoroutine (or yield on it) and get the answer once through the callback.
+/// The game runs it before it talks to its web services.
 /// </summary>
 public static class BInternetConnection
 {

@@ -1,4 +1,3 @@
-// BLevelGenerator: builds each stage from chunk prefabs into the level tile map; holds the level's static state (collision lines, flags).
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

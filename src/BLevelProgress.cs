@@ -1,10 +1,10 @@
-// BLevelProgress: run progress; the warp unlocks are saved by SaveLoadManager.
 using UnityEngine;
 
 /// <summary>
 /// Progress of the current run. CanWarpToBeach and CanWarpToJunkyard are saved unlocks set by the
 /// results screen. LandedFromInitialFall turns true once the player first stands on ground after
 /// the fall that opens each stage; the combo drain and the turret wind-up sound wait for it.
+/// SaveLoadManager saves the warp unlocks.
 /// </summary>
 public class BLevelProgress : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-// BLineOfFireBox: the Line of Fire perk's pooled knockback box.
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-// BPaintball: pooled paintball / thrown-shard projectile that goes back to its pool.
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-// BPartyDashAudio: scene singleton holding the shared gameplay sound clips.
 using UnityEngine;
 
 /// <summary>

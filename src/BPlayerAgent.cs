@@ -1,4 +1,3 @@
-// BPlayerAgent: the player's health, damage, invulnerability and shield; registers the player with PlayerManager.
 using UnityEngine;
 
 /// <summary>
@@ -10,6 +9,7 @@ using UnityEngine;
 /// a short invulnerability (longer with Regroup); Lifeblood heals a heart every HealthRegenTime
 /// seconds of the run. The last heart is saved once per run by Halo, or turned into Final
 /// Burn's combo. Death offers the revive ad when AdManager's counters allow, else opens the results.
+/// It also holds the Shield gear's shield.
 /// </summary>
 public class BPlayerAgent : MonoBehaviour
 {

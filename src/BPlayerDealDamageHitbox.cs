@@ -1,4 +1,3 @@
-// BPlayerDealDamageHitbox: the player's dash hitbox (a child of the player).
 using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;

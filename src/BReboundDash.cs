@@ -1,4 +1,3 @@
-// BReboundDash: rebound state of the player after a dash hits something.
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-// BScreenFade: full-screen black fader used at scene and secret-room transitions (static API).
 using System;
 using DG.Tweening;
 using UnityEngine;
@@ -10,6 +9,7 @@ using UnityEngine.UI;
 /// game is paused. The fader is made on first use in each scene and goes away with the scene. Only
 /// one fade runs at a time: starting a fade while another runs ends the old one first and still
 /// runs its callback; StopAllFades ends it without running the callback.
+/// It is used at scene and secret-room transitions.
 /// </summary>
 public class BScreenFade : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-// BSecretRoomArrow: marker on the arrows that hint at secret-room transporters.
 using UnityEngine;
 
 /// <summary>

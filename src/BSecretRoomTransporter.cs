@@ -1,4 +1,3 @@
-// BSecretRoomTransporter: the secret-room door tile placed at level edges and in rooms.
 using UnityEngine;
 
 /// <summary>
@@ -6,6 +5,7 @@ using UnityEngine;
 /// through it (SecretRoomManager.EnterSecretRoom); touching the door of a room leaves the room
 /// (ExitSecretRoom). After the player comes back out of a room, SecretRoomManager calls
 /// OnExitSecretRoom on the nearest transporter, which closes it for good.
+/// It is a door tile, placed at level edges and in rooms.
 /// </summary>
 public class BSecretRoomTransporter : MonoBehaviour
 {

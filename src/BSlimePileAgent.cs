@@ -1,4 +1,3 @@
-// BSlimePileAgent: the slime pile enemy, which throws slime at its target.
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-// BSlimeProjectile: pooled slime / turret projectile that hurts the player and goes back to its pool.
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-// BSpineEquipmentAttacher: applies the equipped hat, gear and outfit to the player's Spine figure in gameplay.
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-// BSpineEquipmentAttacherShop: dresses a character preview in the shop with the equipped outfit and hat.
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-// BStation: the ad station prop of the secret_Station room (earn, heal or perk).
 using UnityEngine;
 
 /// <summary>
@@ -6,6 +5,7 @@ using UnityEngine;
 /// SetType after spawning it to say which reward the station gives. The first touch of the player
 /// plays the station's ad (AdManager.PlayAdForType), whose reward AdManager grants: a heart, a
 /// gift or a perk choice.
+/// The prefab is secret_Station.
 /// </summary>
 public class BStation : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-// BTitleScene: Title scene controller; holds the saved "agreement seen" flag and opens the legal pages.
 using UnityEngine;
 
 /// <summary>

@@ -1,10 +1,10 @@
-// BTouchInputManager: gameplay on-screen touch buttons; InvisbleButtons is saved by SaveLoadManager.
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
 /// Owns the on-screen gameplay buttons. InvisbleButtons (spelled as the callers use it) is the
 /// saved "invisible buttons" option; when it is set the buttons are drawn at 10% alpha.
+/// SaveLoadManager saves it.
 /// </summary>
 public class BTouchInputManager : MonoBehaviour
 {

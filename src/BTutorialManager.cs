@@ -1,10 +1,10 @@
-// BTutorialManager: tutorial state; InTutorial is saved by SaveLoadManager.
 using UnityEngine;
 
 /// <summary>
 /// Tutorial flow. InTutorial is saved (true in a new save) and changes the pause menu's restart and
 /// quit prompts. The tutorial counts the floors the player drops through; the count starts from
 /// tutorialFloors when this component wakes, and the tutorial is over (and saved so) when it runs out.
+/// SaveLoadManager saves InTutorial.
 /// </summary>
 public class BTutorialManager : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-// Designed base stats of a character or enemy (DesignValues.<Character>.Stats, DesignValues.Slime.Stats).
 using System;
 
 /// <summary>
@@ -7,6 +6,8 @@ using System;
 /// Health pips are hearts, Strength pips are damage per hit, Speed and Attract pips are bonus steps that
 /// the player agent turns into run speed and coin pull range. Combo is the same pips on the 0..10 scale
 /// that BComboMeter's formulas use.
+/// They are the designed stats of a character or enemy (the Stats of each character's class in
+/// DesignValues, and DesignValues.Slime.Stats).
 /// </summary>
 public class BaseStats
 {

@@ -1,8 +1,8 @@
-// Segment-versus-box test used by the dash sweep (BCharacterMove.getAttemptedDistanceForDash).
 using UnityEngine;
 
 /// <summary>
 /// 2D (x/y) intersection of a line segment with an axis-aligned box.
+/// The dash sweep uses it (BCharacterMove.getAttemptedDistanceForDash).
 /// </summary>
 public static class BoxLineIntersection
 {

@@ -1,7 +1,6 @@
-// The UI click sounds (game enum) played by BBaseUI.PlayUISfx.
-
 /// <summary>
 /// Which UI click sound a button plays.
+/// BBaseUI.PlayUISfx plays it.
 /// </summary>
 public enum CFUISfx
 {

@@ -1,8 +1,7 @@
-// The playable characters (game enum). The order is load-bearing: it matches ShopItemInventory.Characters,
-// the PlayerManager stats indexer and the BCharacterSelectUI arrays; index 0 (Grizz) is unlocked by default.
-
 /// <summary>
 /// Playable characters in shop order. Names are also the CMS keys and the head sprite names.
+/// The order is load-bearing: it matches ShopItemInventory.Characters, the PlayerManager stats
+/// indexer and the BCharacterSelectUI arrays; index 0 (Grizz) is unlocked by default.
 /// </summary>
 public enum Character
 {

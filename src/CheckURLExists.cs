@@ -1,9 +1,9 @@
-// Asks Android whether another app (the Cartoon Network video app) is installed, for the cross-promo deep link.
 using System;
 using UnityEngine;
 
 /// <summary>
 /// Android package queries through the Java bridge. Off Android nothing is installed.
+/// BBaseOverlay uses it to ask whether another app is installed, for the cross-promo deep link.
 /// </summary>
 public static class CheckURLExists
 {

@@ -1,10 +1,10 @@
-// The game's design constants (tuning tables), grouped by system in nested static classes.
 using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// Design values. Numbers follow what the code and the shop texts say where they say anything (gear
 /// breaks after 3 uses, per the shop's gear tab text); the rest are tuning choices documented inline.
+/// The values are grouped by system in nested static classes.
 /// </summary>
 public static class DesignValues
 {

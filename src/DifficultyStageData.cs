@@ -1,5 +1,3 @@
-// Difficulty table of one environment (an element of DesignValues.Difficulty.DifficultyStages), read by
-// BDifficultyManager with a 0..1 level progression.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -7,6 +5,7 @@ using UnityEngine;
 /// How hard one environment gets from its first stage (progression 0) to its last (progression 1): the
 /// share of free floor spots that get an enemy, the camera creep speed multiplier, the number of extra
 /// chunks per stage, and the spawn weight of each enemy type (types not listed have weight 0).
+/// It is an element of DesignValues.Difficulty.DifficultyStages, read by BDifficultyManager.
 /// </summary>
 public class DifficultyStageData
 {

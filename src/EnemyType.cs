@@ -1,8 +1,8 @@
-// The enemy kinds (game enum). KaratePigeon and SlimePile are named by Generator; the others are the enemies
-// the tutorial flags of TutorialChunkData name. Keys of TileIDSet.EnemyIDMapping and of the difficulty weights.
-
 /// <summary>
 /// Enemy kinds that the level generator can place.
+/// KaratePigeon and SlimePile are named by Generator; the others are the enemies the tutorial
+/// flags of TutorialChunkData name. The kinds are the keys of TileIDSet.EnemyIDMapping and of the
+/// difficulty weights.
 /// </summary>
 public enum EnemyType
 {

@@ -1,7 +1,6 @@
-// Achievement ids reported through BGameCenterManager.ReportProgress.
-
 /// <summary>
 /// Game Center / Play Games achievement ids.
+/// They are reported through BGameCenterManager.ReportProgress.
 /// </summary>
 public static class GameCenterConstants
 {

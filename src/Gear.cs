@@ -1,8 +1,7 @@
-// The gear items (game enum). None is value 0 ("no gear", unlocked by default); the rest follow
-// ShopItemInventory.GearItems, because the shop maps list index i to GetEnum<Gear>(i + 1).
-
 /// <summary>
 /// Gear the player can equip; None means no gear.
+/// None is value 0 and unlocked by default; the rest follow ShopItemInventory.GearItems, because the
+/// shop maps list index i to GetEnum&lt;Gear&gt;(i + 1).
 /// </summary>
 public enum Gear
 {

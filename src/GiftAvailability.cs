@@ -1,4 +1,3 @@
-// Picks the hats and perks that gifts (free gift, prize machine, earn results) can still give.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,6 +8,7 @@ using Random = UnityEngine.Random;
 /// the CMS config currently locks (BDynamicContentManager.CMSInfo) and the premium hat-pack hats, which
 /// are sold only through the store. The Any*Remaining checks and the UnlockRandom* picks use the same
 /// lists, so a check that passed always has something to pick.
+/// The gifts are the free gift, the prize machine and the earn results.
 /// </summary>
 public static class GiftAvailability
 {

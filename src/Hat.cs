@@ -1,8 +1,7 @@
-// The hats (game enum). None is value 0 (unlocked by default, "unequip"); the rest follow
-// ShopItemInventory.HatItems, because the shop drops content-locked hats from it by enum position.
-
 /// <summary>
 /// Hats in shop order. Names are also the CMS "lockedHats" keys.
+/// None is value 0 (unlocked by default, "unequip"); the rest follow ShopItemInventory.HatItems,
+/// because the shop drops content-locked hats from it by enum position.
 /// </summary>
 public enum Hat
 {

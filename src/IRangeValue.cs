@@ -1,7 +1,6 @@
-// Interface of the game's design-value ranges (RangedValue, RangedValueMany in StatRange.cs).
-
 /// <summary>
 /// A range of values that can be sampled by a 0..1 progression.
+/// Implemented by the design-value ranges RangedValue and RangedValueMany (StatRange.cs).
 /// </summary>
 public interface IRangeValue
 {

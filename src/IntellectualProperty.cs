@@ -1,7 +1,6 @@
-// The show an item belongs to (game enum). Names are the "featuredIP" strings of dcm.json; External is the fallback.
-
 /// <summary>
 /// Brand of a shop item or character.
+/// Names are the "featuredIP" strings of dcm.json; External is the fallback.
 /// </summary>
 public enum IntellectualProperty
 {

@@ -1,8 +1,8 @@
-// A two-point collision edge of the level (built by BLevelGenerator, swept by the dash in BCharacterMove).
 using UnityEngine;
 
 /// <summary>
 /// One straight collision edge from Point1 to Point2 in world space.
+/// BLevelGenerator builds the level's edges, and the dash in BCharacterMove sweeps them.
 /// </summary>
 public struct LineSegment
 {

@@ -1,8 +1,7 @@
-// The perks (game enum), in ShopItemInventory.PerkItems order: PerkItems[perk.GetIndex()] and
-// GetEnum<Perk>(index) rely on it. The shop texts there describe each perk.
-
 /// <summary>
 /// Perks in shop order.
+/// The order is that of ShopItemInventory.PerkItems: PerkItems[perk.GetIndex()] and
+/// GetEnum&lt;Perk&gt;(index) rely on it. The shop texts there describe each perk.
 /// </summary>
 public enum Perk
 {

@@ -1,4 +1,3 @@
-// The immediate (one-time) effects of equipping a perk during a run, called by PlayerManager.EquipPerk.
 using UnityEngine;
 
 /// <summary>
@@ -6,6 +5,7 @@ using UnityEngine;
 /// through PlayerManager.IsPerkEquipped) do nothing here. Perks are equipped either between stages, on
 /// the level-end overlay (the next stage loads a fresh scene, whose effects pool builds the perk pools
 /// itself), or mid-stage at a secret-room perk station, where the pools the perk needs are built now.
+/// PlayerManager.EquipPerk calls it.
 /// </summary>
 public static class PerkHelper
 {

@@ -1,9 +1,9 @@
-// Inspector data of the player (BCharacterMove.data): the movement sound effects.
 using System;
 using UnityEngine;
 
 /// <summary>
 /// Sound effects of the player's landings and dashes. The plural fields are pools that one clip is picked from.
+/// It is the player's inspector data (BCharacterMove.data).
 /// </summary>
 [Serializable]
 public class PlayerAgentData

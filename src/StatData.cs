@@ -1,9 +1,9 @@
-// Inspector data of one stat-pip row (BStatItemUI.imageData): the three pip prefabs.
 using System;
 using UnityEngine;
 
 /// <summary>
 /// Prefabs of the pips of a stat row: acquired, locked, and the "+" pip that becomes a button.
+/// It is the inspector data BStatItemUI.imageData.
 /// </summary>
 [Serializable]
 public class StatData

@@ -1,7 +1,6 @@
-// The character stats (game enum): key of the BaseStats / AcquiredStats indexers; ToString() is the stat row label.
-
 /// <summary>
 /// One upgradable character stat.
+/// It is the key of the BaseStats / AcquiredStats indexers; ToString() is the stat row label.
 /// </summary>
 public enum StatType
 {

@@ -1,4 +1,3 @@
-// Tile-id palette of one environment, read by Generator through Generator.CurrentIDSet.
 using System.Collections.Generic;
 
 /// <summary>
@@ -11,6 +10,7 @@ using System.Collections.Generic;
 ///   B+30 secret room transporter, B+31 turret, B+32 breakable, B+33 switch, B+34 coin
 ///   B+40 + (int)EnemyType  enemy spawn tiles (B+40 KaratePigeon .. B+45 Bughead)
 /// Generator.EmptyID (-1) is the empty cell.
+/// Generator reads it through Generator.CurrentIDSet.
 /// </summary>
 public class TileIDSet
 {

@@ -1,9 +1,8 @@
-// Placeholder of the game's namespace UI: three files import it (`using UI;`), nothing in it is referenced.
-
 namespace UI
 {
     /// <summary>
     /// Keeps the namespace UI in existence; it holds nothing.
+    /// Three files import it (using UI), but nothing in it is referenced.
     /// </summary>
     internal static class UINamespace
     {

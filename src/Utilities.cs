@@ -1,5 +1,3 @@
-// The game's general helpers: enum access, weighted and uniform random picks, array search, save-data
-// (de)serialization, coroutine and Spine helpers, and the wall-safe knockback tween.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,6 +10,8 @@ using Random = UnityEngine.Random;
 /// <summary>
 /// General helpers. GetIndex, GetWeightedRandomItem and RandomElement are extension methods (called
 /// both ways). Enum helpers work in declaration order, which is also value order for the game's enums.
+/// They cover enum access, weighted and uniform random picks, array search, save-data
+/// (de)serialization, coroutine and Spine helpers, and the wall-safe knockback tween.
 /// </summary>
 public static class Utilities
 {
