@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// Base of every enemy; sits on layer "Enemy" next to the enemy's Rigidbody2D and collider. It walks
 /// at moveSpeed toward its target (PlayerManager.DecoyHandle while there is one, else the player)
-/// when the target is on its floor within sightRange (from then on it has seen the player), and
+/// when the target is on its floor within sightRange, once it has seen it: the target has stayed
+/// there for reactionTime (from then on it has seen the player; until then it stands), and
 /// hurts the player it touches, except during the player's dash or the rebound after it, or while
 /// the player falls with Fall With Style. A dash over its head with Stun Dash freezes it for a
 /// while. TakeDamage lowers health and pushes the enemy
@@ -15,6 +16,7 @@ using UnityEngine;
 public class BBaseEnemyAgent : MonoBehaviour
 {
     private const float knockbackTime = 0.3f;
+    private const float reactionTime = 0.5f;
 
     [SerializeField] protected int health = 1;
     [SerializeField] private float moveSpeed;
@@ -23,6 +25,7 @@ public class BBaseEnemyAgent : MonoBehaviour
 
     protected Rigidbody2D rb;
     private float knockbackLeft;
+    private float inSightFor;
     protected float stunLeft;
 
     public bool HasSeenPlayer { get; private set; }
@@ -82,9 +85,11 @@ public class BBaseEnemyAgent : MonoBehaviour
 
         Transform aim = Target;
         float dx = aim != null ? aim.position.x - transform.position.x : 0f;
-        bool chase = aim != null && Mathf.Abs(aim.position.y - transform.position.y) < 1f && Mathf.Abs(dx) < sightRange && Mathf.Abs(dx) > 0.1f;
+        bool inSight = aim != null && Mathf.Abs(aim.position.y - transform.position.y) < 1f && Mathf.Abs(dx) < sightRange;
+        inSightFor = inSight ? inSightFor + Time.fixedDeltaTime : 0f;
+        HasSeenPlayer |= inSightFor >= reactionTime;
+        bool chase = inSight && HasSeenPlayer && Mathf.Abs(dx) > 0.1f;
         rb.velocity = new Vector2(chase ? Mathf.Sign(dx) * moveSpeed : 0f, rb.velocity.y);
-        HasSeenPlayer |= chase;
     }
 
     /// <summary>

@@ -5,8 +5,8 @@ using UnityEngine;
 /// <summary>
 /// Hitbox the player deals damage with while dashing (a trigger in the player's children). Each
 /// enemy it touches during a dash is hit once: it takes the player's strength (plus one with the
-/// Hammer; more with Sneak Attack on an enemy that has not seen the player, and in Quick Reflexes'
-/// reflex mode) as damage and a knockback along the facing, the hit and a kill score, the first hit
+/// Hammer; with Sneak Attack on an enemy that has not seen the player, and in Quick Reflexes'
+/// reflex mode, each adds its share, at least one point) as damage and a knockback along the facing, the hit and a kill score, the first hit
 /// of a dash (every hit with Multi-Hit) fills the combo meter (a reflex-mode kill twice over; a dash
 /// started out of a rebound only with Rebounder), and BCharacterMove is told to stop the dash
 /// (onDashHitEnemy). Touching solid level geometry tells it onDashHitWall. BCharacterMove
@@ -105,16 +105,25 @@ public class BPlayerDealDamageHitbox : MonoBehaviour
             strength *= 1f + Mathf.Max(0f, DashTween.ElapsedPercentage() - 0.25f);
         }
 
+        int dealt = Mathf.RoundToInt(strength);
         if (PlayerManager.IsPerkEquipped(Perk.SneakAttack) && !_enemy.HasSeenPlayer)
         {
-            strength *= 1f + DesignValues.PerkValues.SneakAttackBonus;
+            dealt = withBonus(dealt, DesignValues.PerkValues.SneakAttackBonus);
         }
 
         if (BCharacterMove.InReflexMode)
         {
-            strength *= 1f + DesignValues.PerkValues.QuickReflexesBonus;
+            dealt = withBonus(dealt, DesignValues.PerkValues.QuickReflexesBonus);
         }
 
-        return Mathf.RoundToInt(strength);
+        return dealt;
+    }
+
+    /// <summary>
+    /// _damage raised by the _bonus share, by at least one point.
+    /// </summary>
+    private static int withBonus(int _damage, float _bonus)
+    {
+        return _damage + Mathf.Max(1, Mathf.RoundToInt(_damage * _bonus));
     }
 }

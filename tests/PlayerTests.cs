@@ -298,16 +298,26 @@ public class PlayerTests : System.IDisposable
     public void DashDamageGrowsWithSneakAttackAndQuickReflexesAndOnlyRebounderLetsAReboundDashFillTheCombo()
     {
         play();
-        PlayerManager.CurrentBaseStat = new BaseStats(3, 4, 2, 2, 2);
+        PlayerManager.CurrentBaseStat = new BaseStats(3, 2, 2, 2, 2);
         PlayerManager.EquipPerk(Perk.SneakAttack);
-        BBaseEnemyAgent unseen = enemy(EnemyType.Bughead, x + 2.5f);
-        Build.Set(unseen, "health", 20);
-        Build.Set(unseen, "sightRange", 0f);
-        HostGame.Down("Dash");
-        HostGame.Wait(0.1f);
-        Assert.Equal(15, unseen.Health);
-        Object.Destroy(unseen.gameObject);
-        HostGame.Wait(1f);
+
+        // Dashed at within its reaction time, an enemy has not seen the player: 2 strength deals 3.
+        // Once it has seen the player, 2.
+        int sneakHit(float _wait)
+        {
+            BBaseEnemyAgent foe = enemy(EnemyType.Bughead, x + 2.5f);
+            Build.Set(foe, "health", 20);
+            HostGame.Wait(_wait);
+            Assert.Equal(_wait > 0.5f, foe.HasSeenPlayer);
+            HostGame.Down("Dash");
+            HostGame.Wait(0.1f);
+            Object.Destroy(foe.gameObject);
+            HostGame.Wait(1f);
+            return 20 - foe.Health;
+        }
+
+        Assert.Equal(3, sneakHit(0f));
+        Assert.Equal(2, sneakHit(0.6f));
 
         // A dash out of the rebound after a hit: its hit counts for the combo only with Rebounder.
         float reboundDash()
@@ -317,13 +327,13 @@ public class PlayerTests : System.IDisposable
             HostGame.Wait(0.2f);
             Assert.True(BCharacterMove.InRebound);
             float before = combo;
-            BBaseEnemyAgent seen = enemy(EnemyType.KaratePigeon, x + 1.5f);
-            Build.Set(seen, "health", 20);
+            BBaseEnemyAgent next = enemy(EnemyType.KaratePigeon, x + 1.5f);
+            Build.Set(next, "health", 20);
             HostGame.Down("Dash");
             HostGame.Wait(0.1f);
-            Assert.Equal(16, seen.Health);
+            Assert.Equal(17, next.Health);
             float gain = combo - before;
-            Object.Destroy(seen.gameObject);
+            Object.Destroy(next.gameObject);
             HostGame.Wait(1f);
             return gain;
         }
@@ -332,10 +342,11 @@ public class PlayerTests : System.IDisposable
         PlayerManager.EquipPerk(Perk.Rebounder);
         Assert.True(reboundDash() > 0f);
 
-        // Landing on a floor starts the reflex time: a kill in it counts double for the combo.
+        // Landing on a floor starts the reflex time: a hit in it deals 3 for 2, and a kill counts
+        // double for the combo.
         PlayerManager.EquipPerk(Perk.QuickReflexes);
-        BBaseEnemyAgent foe = enemy(EnemyType.Robit, x + 2.5f);
-        Build.Set(foe, "health", 5);
+        BBaseEnemyAgent foe = enemy(EnemyType.Bughead, x + 2.5f);
+        HostGame.Wait(0.6f);
         typeof(BCharacterMove).GetField("isFalling", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(player.GetComponent<BCharacterMove>(), true);
         HostGame.Wait(0.1f);
         Assert.True(BCharacterMove.InReflexMode);

@@ -198,7 +198,7 @@ public class StageTests : IDisposable
         Assert.True(bug == null);
         Assert.True(PlayerManager.CurrentScore >= score + 190f);
 
-        place(TileIDSet.EnemyStart + (int)EnemyType.KaratePigeon, 13);
+        place(TileIDSet.EnemyStart + (int)EnemyType.KaratePigeon, 12);
         HostGame.Wait(1f);
         Assert.Equal(player.MaxHealth - 1, player.Health);
         Assert.Empty(Engine.Exceptions);
@@ -220,7 +220,7 @@ public class StageTests : IDisposable
         PlayerManager.DecoyHandle = Build.Go("Decoy");
         PlayerManager.DecoyHandle.transform.position = pigeon.transform.position + Vector3.left * 2f;
         float start = pigeon.transform.position.x;
-        HostGame.Wait(0.5f);
+        HostGame.Wait(1f);
         Assert.True(pigeon.transform.position.x < start - 0.5f);
         Assert.Empty(Engine.Exceptions);
     }
