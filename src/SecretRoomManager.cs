@@ -72,7 +72,8 @@ public static class SecretRoomManager
         mapHandle = Object.FindObjectOfType<tk2dTileMap>();
         cameraPosition = cam.transform.position;
         playerParent = player.transform.parent;
-        facingDirection = dirFacer.FacingDirection;
+        // Toward the door, whichever way the player faces: the exit steps back from it.
+        facingDirection = _fromWorldRight ? 1 : -1;
         oldDoCreep = cam.DoCreep;
         oldDoFollow = cam.DoFollow;
 
@@ -333,7 +334,7 @@ public static class SecretRoomManager
         // move camera to original position
         cam.transform.position = cameraPosition;
 
-        // fix direction to be the same as before
+        // face away from the door
         if (facingDirection == -1)
         {
             dirFacer.SetFaceRight();

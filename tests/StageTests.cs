@@ -128,11 +128,17 @@ public class StageTests : IDisposable
     /// <summary>
     /// Opens a door on the top floor's left wall and walks into it; the room of _type is chosen.
     /// </summary>
-    private static void enterRoom(RoomType _type)
+    private static void enterRoom(RoomType _type, bool _backwards = false)
     {
         rooms(new Dictionary<RoomType, float> { { _type, 1f } });
         place(TileIDSet.TransporterOffset, 0);
-        hold("Left", 1.5f);
+        hold("Left", _backwards ? 0.8f : 1.5f);
+        if (_backwards)
+        {
+            // An enemy's hit carries the player, turned away from it, into the door.
+            hold("Right", 0.05f);
+            player.TakeDamage(1, new Vector2(-1f, 0.5f));
+        }
         HostGame.Wait(2f);
     }
 
@@ -359,7 +365,8 @@ public class StageTests : IDisposable
     {
         play();
         int lines = BLevelGenerator.EnvLines.Count;
-        enterRoom(RoomType.Gear);
+        // Entered backwards: it leaves 1.5 in from the door, facing away from it.
+        enterRoom(RoomType.Gear, true);
         Assert.True(SecretRoomManager.InSecretRoom);
         Assert.True(shown("SecretBackground"));
         Assert.False(shown("LevelBackground"));
@@ -373,9 +380,12 @@ public class StageTests : IDisposable
         Assert.Equal(gear, PlayerManager.CurrentEquippedGear());
         Assert.Equal(1f, Time.timeScale);
 
-        hold("Right", 2f);
-        HostGame.Wait(1f);
+        hold("Right", 1.2f);
+        HostGame.Wait(1.5f);
         Assert.False(SecretRoomManager.InSecretRoom);
+        Assert.InRange(player.transform.position.x, -5f, -4.7f);
+        Assert.Equal(-4f, player.transform.position.y, 1);
+        Assert.True(player.GetComponent<BDirectionFace>().FacingRight);
         Assert.Equal(lines, BLevelGenerator.EnvLines.Count);
         Assert.True(onTop<BSecretRoomTransporter>().Used);
         Assert.Single(Object.FindObjectsOfType<tk2dTileMap>());
