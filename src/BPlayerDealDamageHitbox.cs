@@ -5,13 +5,13 @@ using UnityEngine;
 /// <summary>
 /// Hitbox the player deals damage with while dashing (a trigger in the player's children). Each
 /// enemy it touches during a dash is hit once: it takes the player's strength (plus one with the
-/// Hammer; with Sneak Attack on an enemy that has not seen the player, and in Quick Reflexes'
-/// reflex mode, each adds its share, at least one point) as damage and a knockback along the facing, the hit and a kill score, the first hit
-/// of a dash (every hit with Multi-Hit) fills the combo meter (a reflex-mode kill twice over; a dash
-/// started out of a rebound only with Rebounder), and BCharacterMove is told to stop the dash
-/// (onDashHitEnemy). Touching solid level geometry tells it onDashHitWall. BCharacterMove
-/// hands it the running dash tween (with the Tipper perk) so damage grows with the dash's progress
-/// past its first quarter, and clears it after the cooldown.
+/// Hammer; Sneak Attack on an enemy that has not seen the player, and Quick Reflexes' reflex mode,
+/// each add their share, at least one point) as damage and a knockback along the facing, the hit
+/// and a kill score, the first hit of a dash (every hit with Multi-Hit) fills the combo meter (a
+/// reflex-mode kill twice over; a dash started out of a rebound only with Rebounder), and
+/// BCharacterMove is told to stop the dash (onDashHitEnemy). Touching solid level geometry tells it
+/// onDashHitWall. BCharacterMove hands it the running dash tween (with the Tipper perk) so damage
+/// grows with the dash's progress past its first quarter, and clears it after the cooldown.
 /// </summary>
 public class BPlayerDealDamageHitbox : MonoBehaviour
 {

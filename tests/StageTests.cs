@@ -126,7 +126,8 @@ public class StageTests : IDisposable
     }
 
     /// <summary>
-    /// Opens a door on the top floor's left wall and walks into it; the room of _type is chosen.
+    /// Opens a door on the top floor's left wall and walks into it (_backwards: is knocked into it,
+    /// facing away); the room of _type is chosen.
     /// </summary>
     private static void enterRoom(RoomType _type, bool _backwards = false)
     {
