@@ -1,17 +1,16 @@
 using UnityEngine;
 
 /// <summary>
-/// Base of every enemy; sits on layer "Enemy" next to the enemy's Rigidbody2D and collider. It walks
-/// at moveSpeed toward its target (PlayerManager.DecoyHandle while there is one, else the player)
-/// when the target is on its floor within sightRange, once it has seen it: the target has stayed
-/// there for reactionTime (from then on it has seen the player; until then it stands), and
+/// Base of every enemy; sits on layer "Enemy" next to the enemy's Rigidbody2D and collider. It
+/// walks at moveSpeed toward its target (PlayerManager.DecoyHandle while there is one, else the
+/// player) when the target is on its floor within sightRange, once it has seen it: the target has
+/// stayed there for reactionTime (from then on it has seen the player; until then it stands), and
 /// hurts the player it touches, except during the player's dash or the rebound after it, or while
 /// the player falls with Fall With Style. A dash over its head with Stun Dash freezes it for a
-/// while. TakeDamage lowers health and pushes the enemy
-/// along the knockback (further, with a Line of Fire box that hits other enemies, with that perk);
-/// at 0 health the enemy dies: a poof, the Bomb Punch explosion, Pickpocket coins and a Fangs heart
-/// with those perks, then it is destroyed. The dash hitbox does the scoring.
-/// There is one enemy prefab per EnemyType.
+/// while. TakeDamage lowers health and pushes the enemy along the knockback (further, with a Line
+/// of Fire box that hits other enemies, with that perk); at 0 health the enemy dies: a poof, the
+/// Bomb Punch explosion, Pickpocket coins and a Fangs heart with those perks, then it is destroyed.
+/// The dash hitbox does the scoring. There is one enemy prefab per EnemyType.
 /// </summary>
 public class BBaseEnemyAgent : MonoBehaviour
 {

@@ -8,10 +8,11 @@ using UnityEngine.SceneManagement;
 /// the start of a run once the unlocked warps have been offered) it builds the stage into levelMap:
 /// the start chunk, or the tutorial chunk TutorialChunkData still asks for, on top, then
 /// baseChunkCount plus BDifficultyManager.ChunkModifier chunks of the current environment, each
-/// picked by Weight among those whose gap IsSafe below the one above, then a closed floor. Chunk maps hold ids inside an environment's block; they are copied in with
-/// Generator.CurrentIDSet's BaseID added. The Generator helpers then fill the stage (turrets, enemies
-/// drawn by BDifficultyManager, brick walls in Hammer chunks when the Hammer can be used, coins,
-/// dressing, spikes, secret transitions), the map is built and its collision edges made.
+/// picked by Weight among those whose gap IsSafe below the one above, then a closed floor. Chunk
+/// maps hold ids inside an environment's block; they are copied in with Generator.CurrentIDSet's
+/// BaseID added. The Generator helpers then fill the stage (turrets, enemies drawn by
+/// BDifficultyManager, brick walls in Hammer chunks when the Hammer can be used, coins, dressing,
+/// spikes, secret transitions), the map is built and its collision edges made.
 /// A player reaching the closed floor ends the stage: the level-end overlay opens, the level counts
 /// up, and when the overlay is done the scene is loaded again for the next stage.
 /// Its static state is what the rest of the game reads: the world size of a tile, the level's
