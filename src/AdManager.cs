@@ -224,11 +224,11 @@ public class AdManager
 
 	private static void disableRenderingForAds()
 	{
-		// Only objects active now are captured; anything spawned during the ad is not re-enabled
-		// later.
-		allRects = GameObject.FindObjectsOfType<Renderer> ();
-		allText = GameObject.FindObjectsOfType<TMPro.TextMeshProUGUI> ();
-		allCanvas = GameObject.FindObjectsOfType<Canvas> ();
+		// Only objects active and enabled now are captured; anything spawned during the ad, or
+		// already hidden by the game, is not re-enabled later.
+		allRects = System.Array.FindAll (GameObject.FindObjectsOfType<Renderer> (), r => r.enabled);
+		allText = System.Array.FindAll (GameObject.FindObjectsOfType<TMPro.TextMeshProUGUI> (), t => t.enabled);
+		allCanvas = System.Array.FindAll (GameObject.FindObjectsOfType<Canvas> (), c => c.enabled);
 
 		for (int i = 0; i < allRects.Length; i++)
 		{

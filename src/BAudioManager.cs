@@ -282,7 +282,7 @@ public class BAudioManager : MonoBehaviour
 	public void StopAmbience()
 	{
 		if (currentAmbienceSource != null)
-			Destroy(currentAmbienceSource);
+			Destroy(currentAmbienceSource.gameObject);
 	}
     #endregion
 

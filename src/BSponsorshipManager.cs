@@ -123,9 +123,11 @@ public class BSponsorshipManager : MonoBehaviour {
 				// size in the config; ppu 1 makes one pixel one world unit.
 				ImageMapping[_key] = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f), _ppu);
 			} catch {
-				
+				Destroy(texture);
 			}
 		}
+		else
+			Destroy(texture);
 	}
 
 }

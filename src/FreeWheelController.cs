@@ -28,8 +28,10 @@ public class FreeWheelController : MonoBehaviour {
     void Awake() {
         if (instance == null) 
 	    instance = this;
-        else if (instance != this)
+        else if (instance != this) {
 	    Destroy(gameObject);
+	    return;
+        }
 
         // This must run before the production SetServerInfo below, which reads fw_preroll.
         SetProfileIDs();

@@ -24,7 +24,12 @@ public class GiftSpawner
 	/// </summary>
 	private static readonly System.TimeSpan timeTilResetFreeGiftWaitTier = new System.TimeSpan (7, 0, 0, 0);
 
-	private static System.DateTime TimeSinceFreeGiftTierCapped { get; set; }
+	/// <summary>
+	/// Saved with the tier, so the week at the cap carries over an app restart; a save made before it
+	/// was kept reads the minimum date.
+	/// </summary>
+	[System.Runtime.Serialization.OptionalField]
+	private System.DateTime TimeSinceFreeGiftTierCapped;
 
 
 	/// <summary>
@@ -50,13 +55,13 @@ public class GiftSpawner
 	{
 		// The next time we attempt to increment the free gift wait tier we'll reset to 1
 		if (Instance.FreeGiftWaitTier == HoursTillFreeGift.Length - 2) // -2 since we want to capture the time since we reach the cap
-			TimeSinceFreeGiftTierCapped = System.DateTime.UtcNow;
+			Instance.TimeSinceFreeGiftTierCapped = System.DateTime.UtcNow;
 
 		// Increment tier
 		Instance.FreeGiftWaitTier = UnityEngine.Mathf.Clamp (Instance.FreeGiftWaitTier + 1, 0, HoursTillFreeGift.Length - 1);
 
 		// If at the cap and a week has passed then reset tier back to 1
-		if (Instance.FreeGiftWaitTier == HoursTillFreeGift.Length - 1 && (System.DateTime.UtcNow - TimeSinceFreeGiftTierCapped) >= timeTilResetFreeGiftWaitTier)
+		if (Instance.FreeGiftWaitTier == HoursTillFreeGift.Length - 1 && (System.DateTime.UtcNow - Instance.TimeSinceFreeGiftTierCapped) >= timeTilResetFreeGiftWaitTier)
 			Instance.FreeGiftWaitTier = 1;
 
 		Instance.TimeSinceLastFreeGift = System.DateTime.UtcNow;

@@ -10,6 +10,7 @@ public class SaveLoadManager
 	const int chunkSize = 100; //this is the limit per value for the machine particularly the 6
 	const string prefixKey = "chunk_{0}";
 	const string lengthKey = "length";
+	const string unreadableKey = "unreadableSave";
 
 	private static string filePath
 	{
@@ -182,7 +183,18 @@ public class SaveLoadManager
                 return;//return here because we don't want to call the load default
             }
         }
-        catch (System.Exception) {} //swallow exception
+        catch (System.Exception e)
+        {
+            //a save that can't be read is kept aside under its own key before the defaults replace it, so the progress isn't lost
+            Debug.LogException(e);
+            System.Text.StringBuilder unreadable = new System.Text.StringBuilder();
+            for (int i = 0; i < PlayerPrefs.GetInt(lengthKey); ++i)
+                unreadable.Append(PlayerPrefs.GetString(string.Format(prefixKey, i)));
+            SaveDefaultValues();
+            PlayerPrefs.SetString(unreadableKey, unreadable.ToString());
+            PlayerPrefs.Save();
+            return;
+        }
 
         SaveDefaultValues();
 	}

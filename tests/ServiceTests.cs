@@ -137,13 +137,16 @@ public class ServiceTests : IDisposable
 
     /// <summary>
     /// Starts an ad of _type with _start: nothing is drawn or heard while it plays; after it everything
-    /// is back, the black overlay hidden and the ad's analytics event recorded.
+    /// is back but what was hidden before, the black overlay hidden and the ad's analytics event
+    /// recorded.
     /// </summary>
     private static void watchAd(AdManager.CFAdType _type, Func<bool> _start)
     {
         Analytics.CustomEvents.Clear();
         BAudioManager.Instance.CreateAndPlayAudio(Build.Clip("loop"), true);
         AudioSource[] sounds = UnityEngine.Object.FindObjectsOfType<AudioSource>();
+        Renderer hidden = Build.Add<MeshRenderer>("Hidden");
+        hidden.enabled = false;
         Assert.True(_start());
         HostGame.Wait(0.5f);
         Assert.True(FreewheelManager.AdIsPlaying);
@@ -153,6 +156,7 @@ public class ServiceTests : IDisposable
         HostGame.Wait(1f);
         Assert.False(FreewheelManager.AdIsPlaying);
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<Canvas>(), c => c.enabled);
+        Assert.False(hidden.enabled);
         Assert.DoesNotContain(sounds.Where(a => a != null), a => a.mute);
         Assert.False(black());
         Assert.Equal(_type.ToString(), Analytics.CustomEvents.Single(e => e.Key == "Freewheel_Ad_Type").Value["type"]);

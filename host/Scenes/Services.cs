@@ -5,8 +5,8 @@ public static class Services
 {
     /// <summary>
     /// Adds the ad controller (the plug-in's message object), the black ad overlay and the app
-    /// pause listener to a scene that plays ads. The overlay's canvas starts disabled; the ad's
-    /// rendering restore enables every canvas, so AdManager hides the overlay after each ad.
+    /// pause listener to a scene that plays ads. The overlay's canvas starts disabled, and AdManager
+    /// hides the overlay after each ad.
     /// </summary>
     public static void AddTo(Transform _root)
     {
