@@ -304,4 +304,16 @@ public class ShopTests : IDisposable
         Assert.False(active("SpecialOffer"));
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void ChangingCharacterOnTheOutfitsTabListsTheNewCharactersOutfits()
+    {
+        BDynamicContentManager.CMSInfo.lockedSkins = new[] { new ConfigItem { key = "Pageant Queen", unlockDate = "2999-01-01T00:00:00" } };
+        open();
+        HostGame.Tap("Outfits");
+        HostGame.Tap("NextCharacter");
+        HostGame.Wait(1.5f);
+        Assert.Equal(0, GameObject.Find("Content").transform.childCount);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
