@@ -41,7 +41,7 @@ public class BUpgradeOverlay : BBaseOverlay
 	{
         Debug.Log(("null: " + BUpgradeConfirmOverlay.Instance) != null);
 
-        Debug.Log("active: " + BUpgradeConfirmOverlay.Instance.gameObject.activeInHierarchy);
+        Debug.Log("active: " + (BUpgradeConfirmOverlay.Instance != null && BUpgradeConfirmOverlay.Instance.gameObject.activeInHierarchy));
 
         // While the confirm dialog is open, Escape goes to the dialog and does not leave the
         // screen.
