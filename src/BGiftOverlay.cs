@@ -215,6 +215,7 @@ public class BGiftOverlay : BBaseOverlay
         goldRewardGroup.transform.DOKill();
         goldRewardGroup.transform.DOScale(0, tweenTime).SetEase(Ease.InBack).SetUpdate(true);
         itemRewardGroup.transform.DOKill();
+        itemImage.transform.DOKill();
         itemRewardGroup.transform.DOScale(0, tweenTime).SetEase(Ease.InBack).SetUpdate(true);
 
         bg.DOFade(0, tweenTime).SetEase(Ease.Linear);

@@ -389,13 +389,11 @@ public class BOptionsAndSettingsOverlay : BBaseOverlay
     }
 
     /// <summary>
-    /// Escape routes to whichever panel is shown; the close methods still check allowedToClick, so
-    /// escape during a slide does nothing beyond the sound.
+    /// Escape routes to whichever panel is shown; the close methods play the sound and still check
+    /// allowedToClick, so escape during a slide does nothing.
     /// </summary>
     protected override void onEscape()
     {
-        PlayUISfx(CFUISfx.ButtonBackward);
-        
         if (inSettings)
         {
             OnCloseSettings();

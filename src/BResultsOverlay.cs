@@ -502,7 +502,7 @@ public class BResultsOverlay : BBaseOverlay
 
     private IEnumerator tweenXPSlider(int _oldLevel, int _oldXP, float _oldXPToNext, int _targetXP)
     {
-        if (!wasAtLevelCap)
+        if (!wasAtLevelCap && _targetXP != _oldXP)
         {
             float fullSlideTime = xpFillSound.length;
             AcquiredStats currentAS = PlayerManager.CurrentAcquiredStat;

@@ -134,6 +134,7 @@ public class BScoreUI : MonoBehaviour
         {
             pulseTween.Kill(false);
             pulseTween = null;
+            scoreText.transform.localScale = Vector3.one;
         }
     }
 
