@@ -713,7 +713,11 @@ public class BShopHandler : MonoBehaviour
     {
 	    outfitShopItems = ShopItemInventory.GetOutfitsForCharacter(BCharacterSelectUI.CurrentCharacter).Where(i => !BDynamicContentManager.CMSInfo.IsSkinLocked(i.Name)).Cast<ShopItem>().ToArray();
 	    createRefreshableTabChildren(ShopTab.Outfit, ref outfitContent);
-	    if (CurrentTab == ShopTab.Outfit) currentShopItem = outfitShopItems;
+	    if (CurrentTab == ShopTab.Outfit)
+	    {
+		    currentShopItem = outfitShopItems;
+		    updateCurrentItemIndex();
+	    }
     }
 
     private int determineIndex()

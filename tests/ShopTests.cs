@@ -314,6 +314,9 @@ public class ShopTests : IDisposable
         HostGame.Tap("NextCharacter");
         HostGame.Wait(1.5f);
         Assert.Equal(0, GameObject.Find("Content").transform.childCount);
+        HostGame.Tap("PreviousCharacter");
+        HostGame.Wait(1.5f);
+        Assert.Equal("Buy!", text("Price"));
         Assert.Empty(Engine.Exceptions);
     }
 }
