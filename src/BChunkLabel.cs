@@ -55,7 +55,7 @@ public class BChunkLabel : MonoBehaviour {
     /// <param name="_loc">Location.</param>
     public bool IsSafe( GapLocation _loc ) {
         // A chunk counts as safe when its own gap does not overlap the given gap. For example, a
-        // Split gap at both edges conflicts with a Left, Right or Split gap.
+        // Split gap at both edges conflicts with a Left, Right, Split or Multi gap.
         switch ( _loc ) {
             case GapLocation.Left:
                 return gap != GapLocation.Left && gap != GapLocation.Split && gap != GapLocation.Multi;
@@ -68,7 +68,7 @@ public class BChunkLabel : MonoBehaviour {
             case GapLocation.Right:
                 return gap != GapLocation.Right && gap != GapLocation.Split && gap != GapLocation.Multi;
             case GapLocation.Split:
-                return gap != GapLocation.Left && gap != GapLocation.Split && gap != GapLocation.Right;
+                return gap != GapLocation.Left && gap != GapLocation.Split && gap != GapLocation.Right && gap != GapLocation.Multi;
             case GapLocation.InnerSplit:
                 return gap != GapLocation.LeftMiddle && gap != GapLocation.InnerSplit && gap != GapLocation.RightMiddle;
             case GapLocation.Multi:

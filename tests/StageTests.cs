@@ -493,4 +493,18 @@ public class StageTests : IDisposable
         Assert.False(BLevelEndOverlay.InLevelEnd);
         Assert.False(shown("LevelEndOverlay"));
     }
+
+    [Fact]
+    public void NoChunkOpensItsFloorUnderTheGapOfTheChunkAbove()
+    {
+        for (int seed = 10; seed <= 14; seed++)
+        {
+            play(0, true, seed, 0.1f);
+            tk2dTileMap m = map;
+            for (int y = 1; y + 5 < m.height; y += 5)
+            {
+                Assert.DoesNotContain(Enumerable.Range(1, 14), c => m.GetTile(c, y, 0) < 0 && m.GetTile(c, y + 5, 0) < 0);
+            }
+        }
+    }
 }
