@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using System.Linq;
 using Spine.Unity;
 using Spine;
 
@@ -11,11 +10,6 @@ public class BTurretHazard : MonoBehaviour
     [SerializeField] private AudioClip shootSound;
 
 
-    /// <summary>
-    /// Shared by all turrets; -1 means not computed yet, and it is filled on the first Start in the
-    /// scene.
-    /// </summary>
-    private static float minX = -1;
     private readonly WaitForSeconds delay = new WaitForSeconds(.1f);
     private static readonly WaitForSeconds cooldownDelay = new WaitForSeconds(1f);
 
@@ -51,15 +45,9 @@ public class BTurretHazard : MonoBehaviour
 
         Vector3 pos = transform.position;
 
-        if (Mathf.Approximately(minX, -1))
-        {
-            var turrets = FindObjectsOfType<BTurretHazard>();
-
-            minX = turrets.Min(t => t.transform.position.x);
-        }
-
-        // The leftmost turret or turrets get their parent flipped to face the other way.
-        if (pos.x <= minX)
+        // Turrets left of the screen's middle get their parent flipped to face the other way, into
+        // the level.
+        if (pos.x < Camera.main.transform.position.x)
         {
             Vector3 scalePos = transform.parent.localScale;
             scalePos.x = Mathf.Abs(scalePos.x) * -1;

@@ -288,7 +288,7 @@ public static class Generator {
             }
         }
         // Make sure there's no turrets on the same row
-        for ( int i = 1; i < _chunk.width - 2; i++ ) {
+        for ( int i = 1; i <= _chunk.width - 2; i++ ) {
             bool isTurret = doesSpotContainTile(_chunk, i, _row, CurrentIDSet.TurretID, MAIN_LAYER);
             if ( isTurret ) {
                 return false;
@@ -300,7 +300,7 @@ public static class Generator {
         int maxEnemiesPerRow = doesByPigeon || doesBySlime ? 1 : 2; // slimes and pigeons can hide easily, so we can report otherwise
         int[] enemyMappings = CurrentIDSet.EnemyIDMapping.Values.ToArray();
         // Find out if less than the max amount of enemies are on the same row
-        for ( int i = 1; i < _chunk.width - 2; i++ ) {
+        for ( int i = 1; i <= _chunk.width - 2; i++ ) {
             if ( doesSpotContainTile(_chunk, i, _row, _enemyId, MAIN_LAYER) ) {
                 enemyCount++;
                 enemiesQueriedCount++;
@@ -430,9 +430,9 @@ public static class Generator {
     public static LinkedList<Vector2> GetEmptySpots( tk2dTileMap _chunk, TileIDSet _set, int _startRow, int _endRow ) {
         List<Vector2> emptySpots = new List<Vector2>(100);
         for ( int row = _startRow; row <= _endRow; row++ ) {
-            // Columns run from 1 to width - 3, which matches the range used by the row checks for
-            // enemies.
-            for ( int col = 1; col < _chunk.width - 2; col++ ) {
+            // Columns run from 1 to width - 2, the inner columns, which matches the range used by
+            // the row checks for enemies.
+            for ( int col = 1; col <= _chunk.width - 2; col++ ) {
                 if ( doesSpotContainTile(_chunk, col, row, _set.FlatFloorIDs, MAIN_LAYER)
                      && IsSpotEmpty(_chunk, col, row + 1, MAIN_LAYER) ) {
                     // Stores the empty tile above the floor, which is where the item is placed.

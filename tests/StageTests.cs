@@ -507,4 +507,22 @@ public class StageTests : IDisposable
             }
         }
     }
+
+    [Fact]
+    public void TurretsStandInBothInnerColumnsAndEachFacesIntoTheLevelStageAfterStage()
+    {
+        play(0, true, 1, 0.1f);
+        BTurretHazard[] turrets = Object.FindObjectsOfType<BTurretHazard>();
+        Assert.Contains(turrets, t => t.transform.position.x > 0f);
+        Assert.All(turrets, t => Assert.Equal(t.transform.position.x < 0f, t.transform.lossyScale.x < 0f));
+
+        // A stage whose only turret stands right, then one whose only turret stands further in on the left.
+        foreach (int col in new[] { 14, 3 })
+        {
+            play(0, false);
+            place(TileIDSet.TurretOffset, col);
+            HostGame.Wait(0.1f);
+            Assert.Equal(col < 8, onTop<BTurretHazard>().transform.lossyScale.x < 0f);
+        }
+    }
 }
