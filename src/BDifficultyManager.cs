@@ -10,9 +10,8 @@ public class BDifficultyManager : MonoBehaviour
 
     public static float CurrentDifficulty
     {
-        // Joins environment and level into a decimal string. Environment 2, level 3 gives 2.3.
-        // Level 10 gives 2.10, which parses as 2.1, the same as level 1.
-        get { return float.Parse($"{EnvironmentManager.Environment}.{EnvironmentManager.Level}", System.Globalization.CultureInfo.InvariantCulture); }
+        // The environment plus a tenth per level. Environment 2, level 3 gives 2.3.
+        get { return EnvironmentManager.Environment + EnvironmentManager.Level / 10f; }
     }
 
     public float EnemyPercent;
