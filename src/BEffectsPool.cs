@@ -314,6 +314,7 @@ public class BEffectsPool : MonoBehaviour {
 		safeClear(iceBreakPool);
 		safeClear(iceDashPathPool);
 		safeClear(iceDashPfxPool);
+		safeClear(iceShardPool);
 		safeClear(landDustPool);
 		safeClear(lineOfFirePool);
 		safeClear(lobsterBreakPool);
@@ -323,6 +324,7 @@ public class BEffectsPool : MonoBehaviour {
 		safeClear(slimeProjectilePool);
 		safeClear(stopDustPool);
 		safeClear(trashCanBreakPool);
+		safeClear(trashShardPool);
 		safeClear(turretProjectilePool);
 		safeClear(vaseBreakPool);
 		safeClear(vaseShardPool);
@@ -349,12 +351,11 @@ public class BEffectsPool : MonoBehaviour {
 			effect.transform.localScale = new Vector3(effect.transform.localScale.x * -1, effect.transform.localScale.y);
 		}
 
-		effect.GetComponentInChildren<SkeletonAnimation>().AnimationState.SetAnimation(0, effect.GetComponentInChildren<SkeletonAnimation>().AnimationName, _loop);
+		TrackEntry entry = effect.GetComponentInChildren<SkeletonAnimation>().AnimationState.SetAnimation(0, effect.GetComponentInChildren<SkeletonAnimation>().AnimationName, _loop);
 		effect.GetComponentInChildren<SkeletonAnimation>().timeScale = _timeScale;
 		if (!_loop) {
-			// A new handler is added on every call and none is removed, so a reused instance
-			// collects handlers over its lifetime.
-			effect.GetComponentInChildren<SkeletonAnimation>().AnimationState.Complete += (TrackEntry _entry) => {
+			// The handler belongs to this play's entry, so a reused instance releases once per play.
+			entry.Complete += (TrackEntry _entry) => {
 				_effectPool.Release(effect);
 			};
 		}
