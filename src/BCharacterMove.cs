@@ -344,7 +344,7 @@ public class BCharacterMove : MonoBehaviour
                 var tween = DOTween.TweensByTarget(reboundSpinObject);
                 if (tween != null && tween.Count > 0)
                 {
-                    float progress = tween[0].ElapsedPercentage();
+                    float progress = tween[0].ElapsedPercentage(false);
                     // A rebound ends early on damage, or on touching ground once the spin tween is
                     // past half of its current loop. The tween loops forever, so the progress is
                     // measured within one loop.

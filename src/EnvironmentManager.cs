@@ -62,11 +62,10 @@ public static class EnvironmentManager
 
     public static void JumpToEnvironment(EnvironmentType _env)
     {
-        do
+        while(_env != CurrentEnvironmentType)
         {
             IncrementEnvironment();
         }
-        while(_env != CurrentEnvironmentType);
     }
 
     public static bool CheckIfAtLevelCapAndIncrementEnvironment()
