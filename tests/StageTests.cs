@@ -493,4 +493,36 @@ public class StageTests : IDisposable
         Assert.False(BLevelEndOverlay.InLevelEnd);
         Assert.False(shown("LevelEndOverlay"));
     }
+
+    [Fact]
+    public void NoChunkOpensItsFloorUnderTheGapOfTheChunkAbove()
+    {
+        for (int seed = 10; seed <= 14; seed++)
+        {
+            play(0, true, seed, 0.1f);
+            tk2dTileMap m = map;
+            for (int y = 1; y + 5 < m.height; y += 5)
+            {
+                Assert.DoesNotContain(Enumerable.Range(1, 14), c => m.GetTile(c, y, 0) < 0 && m.GetTile(c, y + 5, 0) < 0);
+            }
+        }
+    }
+
+    [Fact]
+    public void TurretsStandInBothInnerColumnsAndEachFacesIntoTheLevelStageAfterStage()
+    {
+        play(0, true, 1, 0.1f);
+        BTurretHazard[] turrets = Object.FindObjectsOfType<BTurretHazard>();
+        Assert.Contains(turrets, t => t.transform.position.x > 0f);
+        Assert.All(turrets, t => Assert.Equal(t.transform.position.x < 0f, t.transform.lossyScale.x < 0f));
+
+        // A stage whose only turret stands right, then one whose only turret stands further in on the left.
+        foreach (int col in new[] { 14, 3 })
+        {
+            play(0, false);
+            place(TileIDSet.TurretOffset, col);
+            HostGame.Wait(0.1f);
+            Assert.Equal(col < 8, onTop<BTurretHazard>().transform.lossyScale.x < 0f);
+        }
+    }
 }
