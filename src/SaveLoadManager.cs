@@ -113,17 +113,25 @@ public class SaveLoadManager
 		SaveLoadManager retrievedData = null;
 		if (PlayerPrefs.HasKey(lengthKey))
 		{
-			int length = PlayerPrefs.GetInt(lengthKey);
-			System.Text.StringBuilder targetString = new System.Text.StringBuilder();
-			for (int i = 0; i < length; ++i)
-			{
-				targetString.Append(PlayerPrefs.GetString(string.Format(prefixKey, i)));
-			}
-			byte[] byteData = System.Convert.FromBase64String(targetString.ToString());
+			byte[] byteData = System.Convert.FromBase64String(playerPrefsString());
 			retrievedData = Utilities.ByteArrayToObject<SaveLoadManager>(byteData, binFormatter);
 		}
 
 		return retrievedData;
+	}
+
+	/// <summary>
+	/// The saved chunks joined back into one string.
+	/// </summary>
+	private static string playerPrefsString()
+	{
+		int length = PlayerPrefs.GetInt(lengthKey);
+		System.Text.StringBuilder targetString = new System.Text.StringBuilder();
+		for (int i = 0; i < length; ++i)
+		{
+			targetString.Append(PlayerPrefs.GetString(string.Format(prefixKey, i)));
+		}
+		return targetString.ToString();
 	}
 
     public static void Load()
@@ -187,11 +195,9 @@ public class SaveLoadManager
         {
             //a save that can't be read is kept aside under its own key before the defaults replace it, so the progress isn't lost
             Debug.LogException(e);
-            System.Text.StringBuilder unreadable = new System.Text.StringBuilder();
-            for (int i = 0; i < PlayerPrefs.GetInt(lengthKey); ++i)
-                unreadable.Append(PlayerPrefs.GetString(string.Format(prefixKey, i)));
+            string unreadable = playerPrefsString();
             SaveDefaultValues();
-            PlayerPrefs.SetString(unreadableKey, unreadable.ToString());
+            PlayerPrefs.SetString(unreadableKey, unreadable);
             PlayerPrefs.Save();
             return;
         }
