@@ -35,7 +35,7 @@ namespace DG.Tweening
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         {
             return TweenManager.Create<Vector3, Vector3, VectorOptions>(target, () => Values.Of(target.localPosition),
-                v => target.localPosition = Values.V3(v), Values.Of(endValue), duration);
+                v => target.localPosition = Values.ToVector3(v), Values.Of(endValue), duration);
         }
 
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
@@ -71,7 +71,7 @@ namespace DG.Tweening
         public static TweenerCore<Quaternion, Vector3, QuaternionOptions> DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
             var t = TweenManager.Create<Quaternion, Vector3, QuaternionOptions>(target, () => Values.Of(target.rotation.eulerAngles),
-                v => target.rotation = Quaternion.Euler(Values.V3(v)), Values.Of(endValue), duration);
+                v => target.rotation = Quaternion.Euler(Values.ToVector3(v)), Values.Of(endValue), duration);
             t.shortAngles = true;
             return t;
         }
@@ -79,7 +79,7 @@ namespace DG.Tweening
         public static TweenerCore<Quaternion, Vector3, QuaternionOptions> DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
             var t = TweenManager.Create<Quaternion, Vector3, QuaternionOptions>(target, () => Values.Of(target.localRotation.eulerAngles),
-                v => target.localRotation = Quaternion.Euler(Values.V3(v)), Values.Of(endValue), duration);
+                v => target.localRotation = Quaternion.Euler(Values.ToVector3(v)), Values.Of(endValue), duration);
             t.shortAngles = true;
             return t;
         }
@@ -88,7 +88,7 @@ namespace DG.Tweening
         public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f)
         {
             var t = TweenManager.Create<Vector3, Vector3, VectorOptions>(target, () => Values.Of(target.localScale),
-                v => target.localScale = Values.V3(v), Values.Of(punch), duration);
+                v => target.localScale = Values.ToVector3(v), Values.Of(punch), duration);
             t.offset = e =>
             {
                 float swing = (float)Math.Sin(e * Math.PI * vibrato);
@@ -105,7 +105,7 @@ namespace DG.Tweening
         public static Tweener DOShakeRotation(this Transform target, float duration, Vector3 strength, int vibrato = 10, float randomness = 90f, bool fadeOut = true)
         {
             var t = TweenManager.Create<Vector3, Vector3, VectorOptions>(target, () => Values.Of(target.localRotation.eulerAngles),
-                v => target.localRotation = Quaternion.Euler(Values.V3(v)), Values.Of(strength), duration);
+                v => target.localRotation = Quaternion.Euler(Values.ToVector3(v)), Values.Of(strength), duration);
             t.offset = e =>
             {
                 float swing = (float)Math.Sin(e * 2.0 * Math.PI * vibrato) * (fadeOut ? 1f - e : 1f);
@@ -117,12 +117,12 @@ namespace DG.Tweening
         internal static TweenerCore<Vector3, Vector3, VectorOptions> ScaleTween(object tweenTarget, Transform transform, Vector3 endValue, float duration)
         {
             return TweenManager.Create<Vector3, Vector3, VectorOptions>(tweenTarget, () => Values.Of(transform.localScale),
-                v => transform.localScale = Values.V3(v), Values.Of(endValue), duration);
+                v => transform.localScale = Values.ToVector3(v), Values.Of(endValue), duration);
         }
 
         internal static TweenerCore<Color, Color, ColorOptions> ColorTween(object tweenTarget, Func<Color> get, Action<Color> set, Color endValue, float duration)
         {
-            return TweenManager.Create<Color, Color, ColorOptions>(tweenTarget, () => Values.Of(get()), v => set(Values.C(v)), Values.Of(endValue), duration);
+            return TweenManager.Create<Color, Color, ColorOptions>(tweenTarget, () => Values.Of(get()), v => set(Values.ToColor(v)), Values.Of(endValue), duration);
         }
 
         // Alpha only: the other channels stay as they are while the tween runs.
@@ -209,12 +209,12 @@ namespace DG.Tweening
             return new[] { c.r, c.g, c.b, c.a };
         }
 
-        internal static Vector3 V3(float[] v)
+        internal static Vector3 ToVector3(float[] v)
         {
             return new Vector3(v[0], v[1], v[2]);
         }
 
-        internal static Color C(float[] v)
+        internal static Color ToColor(float[] v)
         {
             return new Color(v[0], v[1], v[2], v[3]);
         }
