@@ -86,13 +86,13 @@ public class BDynamicContentManager : MonoBehaviour
             if (_collection != null)
             {
                 // SingleOrDefault throws when two entries match the same item.
-                var singleOrDefault = _collection.SingleOrDefault(_checker);
+                var matchingItem = _collection.SingleOrDefault(_checker);
 
-                if (singleOrDefault != null)
+                if (matchingItem != null)
                 {
                     // A missing or badly formed unlockDate throws here. The parsed time is
                     // compared with UTC now as it stands, with no time zone conversion applied.
-                    DateTime unlockTime = DateTime.Parse(singleOrDefault.unlockDate);
+                    DateTime unlockTime = DateTime.Parse(matchingItem.unlockDate);
 
                     DateTime utcNow = DateTime.UtcNow;
 

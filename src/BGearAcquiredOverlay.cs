@@ -82,21 +82,20 @@ public class BGearAcquiredOverlay : BBaseOverlay
     public static void UpdateGear(Gear _selected)
     {
         BBaseUI.PlayUISfx(CFUISfx.ButtonForward, 0.6f);
-        var first = PlayerManager.CurrentEquippedGear();
+        var previousGear = PlayerManager.CurrentEquippedGear();
         if (PlayerManager.PlayerHandle != null)
         {
             // The old shield is torn down before the new gear is equipped, while the current gear
             // still reports Shield.
-            if (first == Gear.Shield) PlayerManager.PlayerHandle.DeactivateShield();
+            if (previousGear == Gear.Shield) PlayerManager.PlayerHandle.DeactivateShield();
         }
-        var second = _selected;
-        PlayerManager.EquipGear(second);
+        PlayerManager.EquipGear(_selected);
 
         if (PlayerManager.PlayerHandle != null)
         {
             // Gear with runtime effects needs its effect pools or shield built when equipped
             // mid-level.
-            switch (second)
+            switch (_selected)
             {
                 case Gear.IceWand:
                     BEffectsPool.Instance.CreateIcePool();
@@ -115,8 +114,7 @@ public class BGearAcquiredOverlay : BBaseOverlay
         SaveLoadManager.Save();
         if (PlayerManager.PlayerHandle != null)
         {
-            var spine = PlayerManager.PlayerHandle.GetComponentInChildren<BSpineEquipmentAttacher>();
-            spine.UpdateAttachment();
+            PlayerManager.PlayerHandle.GetComponentInChildren<BSpineEquipmentAttacher>().UpdateAttachment();
         }
     }
 

@@ -47,8 +47,7 @@ public class BGiftOverlay : BBaseOverlay
     public static BGiftOverlay SpawnGift(GiftSpawner.GiftItem _toYield)
     {
         GameObject prefab = Resources.Load<GameObject>("Prefabs/UI/GiftOverlay");
-        var ob = Instantiate(prefab);
-        var giftOverlay = ob.GetComponent<BGiftOverlay>();
+        var giftOverlay = Instantiate(prefab).GetComponent<BGiftOverlay>();
 
         giftOverlay.itemToYield = _toYield;
         // For hats and perks, setDispalyInfo later replaces this text with the shop item's name.

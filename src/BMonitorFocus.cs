@@ -87,10 +87,10 @@ public class BMonitorFocus : MonoBehaviour
         if (canClick)
         {
             canClick = false;
-            float r = (float)Screen.width / Screen.height;
+            float aspectRatio = (float)Screen.width / Screen.height;
             // Narrow screens, with a width/height ratio of 0.55 or less, such as 1080x2340 at
             // about 0.46, get a smaller zoom so the monitor fits.
-            monitor.DOScale(r > .55f ? 1f : 0.8f, tweenTime).SetEase(Ease.OutQuad);
+            monitor.DOScale(aspectRatio > .55f ? 1f : 0.8f, tweenTime).SetEase(Ease.OutQuad);
             monitor.DOLocalMove(Vector2.up * 200, tweenTime).SetEase(Ease.OutQuad).OnComplete(
                 () =>
                 {
