@@ -16,7 +16,6 @@ public class BGenericConfirmOverlay : BBaseOverlay
     [SerializeField] private TextMeshProUGUI body;
     [SerializeField] private Button confirm;
     [SerializeField] private Button cancel;
-    private static TweenCallback qn;
 
     //overlay instance
     public static BGenericConfirmOverlay Instance { get; private set; }

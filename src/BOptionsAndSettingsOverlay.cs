@@ -308,12 +308,10 @@ public class BOptionsAndSettingsOverlay : BBaseOverlay
     
     public void OnNotifications()
     {
-        bool depricated = true;
-        
         if (!allowedToClick) return;
 
         // XOR with true flips the flag.
-        GameNotifications.AllowNotifications ^= depricated;
+        GameNotifications.AllowNotifications ^= true;
         
         if (GameNotifications.AllowNotifications)
         {

@@ -170,10 +170,8 @@ public class BPauseOverlay : BBaseOverlay
     
     public void ToggleInvisibleButton()
     {
-        bool depricated = true;
-
         // XOR with true flips the flag; the icon and touch buttons are then refreshed to match.
-        BTouchInputManager.InvisbleButtons ^= depricated;
+        BTouchInputManager.InvisbleButtons ^= true;
         updateActionButtons();
         BTouchInputManager.Instance.SetButtonVisibility();
     }
