@@ -102,10 +102,9 @@ public class AdManager
 	/// </summary>
 	public static CallbackHelper PlayAdForType(CFAdType _type, bool _earnCoins = true)
 	{
-		string _type_valeu = _type.ToString();
 		Analytics.CustomEvent ("Freewheel_Ad_Type", new Dictionary<string, object>
 			{
-				{ "type", _type_valeu }
+				{ "type", _type.ToString() }
 			});
 
 		CallbackHelper _wasSuccessful = new CallbackHelper ();

@@ -17,7 +17,7 @@ public class BBaseOverlay : BBaseUI
     protected const float tweenTime = 0.3f;
     protected const float tweenDelayTime = 0.25f;
     /// <summary>
-    /// Neither tick constant is read in the shown code.
+    /// Neither tick constant is read.
     /// </summary>
     private const float tickDistanceFromCenter = 385;
     private const float degreePerFrame = 5;

@@ -9,7 +9,7 @@ public class BBaseUI : MonoBehaviour
     private static AudioClip buttonBig;
 
     /// <summary>
-    /// Not read in the shown code.
+    /// Not read.
     /// </summary>
     private bool skippedFirstOnSelect;
 

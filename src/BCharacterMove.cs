@@ -596,14 +596,14 @@ public class BCharacterMove : MonoBehaviour
         
         if (BLevelGenerator.ConveyorBeltsLines != null)
         {
-            foreach (KeyValuePair<BConveyorBelt, List<LineSegment>> breakable in BLevelGenerator.ConveyorBeltsLines)
+            foreach (KeyValuePair<BConveyorBelt, List<LineSegment>> belt in BLevelGenerator.ConveyorBeltsLines)
             {
-                List<LineSegment> breakableLines = breakable.Value;
+                List<LineSegment> beltLines = belt.Value;
 
-                cast = breakableLines.Count;
+                cast = beltLines.Count;
                 for (int i = 0; i < cast; i++)
                 {
-                    LineSegment pair = breakableLines[i];
+                    LineSegment pair = beltLines[i];
                     Vector3 start = pair.Point1;
                     Vector3 end = pair.Point2;
 

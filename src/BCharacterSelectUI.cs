@@ -188,8 +188,7 @@ public class BCharacterSelectUI : MonoBehaviour
         // both the outgoing and incoming figures clear the view.
         float maxHeight = Mathf.Max(curHeight, previousHeight);
         
-        Rect pistonRect = piston.rect;
-        float targetY = pistonOriginalAnchorY - (pistonRect.size.y * 0.7f + maxHeight);
+        float targetY = pistonOriginalAnchorY - (piston.rect.size.y * 0.7f + maxHeight);
         // Duration keeps a constant 1000 units per second; a 500-unit drop takes 0.5 s.
         float time = Mathf.Abs(piston.anchoredPosition.y - targetY) / pistonVelocity;
 
@@ -338,8 +337,7 @@ public class BCharacterSelectUI : MonoBehaviour
         pages = new Image[characterCount];
         Vector3 center = pageParent.transform.position;
         float parentWidth = pageParent.rect.width;
-        Rect baseBubbleRect = baseBubble.rect;
-        float bubbleWidth = baseBubbleRect.width;
+        float bubbleWidth = baseBubble.rect.width;
         float spacing = bubbleWidth * 1.2f;
 
         // Covers only characters not locked by content, so dot positions index
@@ -349,21 +347,21 @@ public class BCharacterSelectUI : MonoBehaviour
         {
             float numerator = i - indexHalfed;
             Vector3 displacement = Vector3.right * (numerator * (bubbleWidth + spacing) + spacing);
-            Image s = null;
+            Image page = null;
 
             if (i == 0)
             {
                 baseBubble.position = center + displacement;
-                s = baseBubble.GetComponent<Image>();
+                page = baseBubble.GetComponent<Image>();
             }
             else
             {
                 RectTransform dot = Instantiate(baseBubble, pageParent, false);
-                s = dot.gameObject.GetComponent<Image>();
+                page = dot.gameObject.GetComponent<Image>();
                 dot.position = center + displacement;
             }
 
-            pages[i] = s;
+            pages[i] = page;
         }
     }
 

@@ -34,31 +34,31 @@ public class BConfirmPrizeMachineOverlay : BBaseOverlay {
 
 
 		GameObject confirmPrefab = Resources.Load<GameObject>( "Prefabs/UI/ConfirmPrizeMachineOverlay" );
-		BConfirmPrizeMachineOverlay Instance = Instantiate( confirmPrefab ).GetComponent<BConfirmPrizeMachineOverlay>( );
-		Instance.costText.text = string.Format( "{0}    ?", 200 );
-		Instance.gameObject.SetActive( true );
-		Instance.animateInScale( );
+		BConfirmPrizeMachineOverlay overlay = Instantiate( confirmPrefab ).GetComponent<BConfirmPrizeMachineOverlay>( );
+		overlay.costText.text = string.Format( "{0}    ?", 200 );
+		overlay.gameObject.SetActive( true );
+		overlay.animateInScale( );
 
-		Instance.confirm.gameObject.SetActive(true);
+		overlay.confirm.gameObject.SetActive(true);
 		// Both buttons' listeners are cleared after the first click, so a tap during the scale-out
 		// cannot run a callback or destroy the overlay twice.
-		Instance.confirm.onClick.AddListener(() => {
+		overlay.confirm.onClick.AddListener(() => {
 			if( _onConfirm != null )
 			{
 				_onConfirm(  );
 			}
-			Instance.animateOutScale().OnComplete(()=>{Destroy(Instance.gameObject);});
-			Instance.confirm.onClick.RemoveAllListeners();
-			Instance.cancel.onClick.RemoveAllListeners();
+			overlay.animateOutScale().OnComplete(()=>{Destroy(overlay.gameObject);});
+			overlay.confirm.onClick.RemoveAllListeners();
+			overlay.cancel.onClick.RemoveAllListeners();
 		});
-		Instance.cancel.onClick.AddListener(() => {
+		overlay.cancel.onClick.AddListener(() => {
 			if( _onCancel != null )
 			{
 				_onCancel(  );
 			}
-			Instance.animateOutScale().OnComplete(()=>{Destroy(Instance.gameObject);});
-			Instance.confirm.onClick.RemoveAllListeners();
-			Instance.cancel.onClick.RemoveAllListeners();
+			overlay.animateOutScale().OnComplete(()=>{Destroy(overlay.gameObject);});
+			overlay.confirm.onClick.RemoveAllListeners();
+			overlay.cancel.onClick.RemoveAllListeners();
 		});
 	}
 }

@@ -129,25 +129,25 @@ public class BCreditTextScroll : BBaseOverlay {
 
 		if (header.Contains ("_image")) {
 			if (header.Contains ("_game")) {
-				newObj = Instantiate (gameLogoPrefab) as GameObject;
+				newObj = Instantiate (gameLogoPrefab);
 				itemAboveNewest = CreditItem.GameImage;
 			} else if (header.Contains ("_dev")) {
-				newObj = Instantiate (devLogosPrefab) as GameObject;
+				newObj = Instantiate (devLogosPrefab);
 				itemAboveNewest = CreditItem.DevImage;
 			} else if (header.Contains ("_cn")) {
-				newObj = Instantiate (cnLogoPrefab) as GameObject;
+				newObj = Instantiate (cnLogoPrefab);
 				itemAboveNewest = CreditItem.CNImage;
 			}
 			newRT = newObj.GetComponent<RectTransform> ();
 		} else {
 			if (header.Contains ("_h1")) {
-				newObj = Instantiate (header1Prefab) as GameObject;
+				newObj = Instantiate (header1Prefab);
 				itemAboveNewest = CreditItem.Heading1;
 			} else if (header.Contains ("_h2")) {
-				newObj = Instantiate (header2Prefab) as GameObject;
+				newObj = Instantiate (header2Prefab);
 				itemAboveNewest = CreditItem.Heading2;
 			} else {
-				newObj = Instantiate (normalTextPrefab) as GameObject;
+				newObj = Instantiate (normalTextPrefab);
 				itemAboveNewest = CreditItem.Normal;
 			}
 

@@ -8,8 +8,7 @@ public class BCreditsScene : MonoBehaviour {
 		// Waits 1.5 real seconds for the fade, then enables scrolling and removes only this
 		// component.
 		BScreenFade.StartFadeToClear (1f, true, null, .2f);
-		GameObject gobj = this.gameObject;
-		BCreditTextScroll scroll = gobj.GetComponent<BCreditTextScroll> ();
+		BCreditTextScroll scroll = GetComponent<BCreditTextScroll> ();
 		yield return new WaitForSecondsRealtime (1.5f);
 		scroll.AllowScrolling = true;
 		Destroy (this);
