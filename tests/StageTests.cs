@@ -461,11 +461,11 @@ public class StageTests : IDisposable
             chunk.SetTile(c, 0, Generator.MAIN_LAYER, 0);
         }
 
-        Generator.AddIdToChunk(chunk, Generator.GetEmptySpots(chunk, TileIDSet.Vegas, 0, 0), Generator.IsSpotGoodForCoin, 0f, () => 34);
-        Assert.DoesNotContain(Enumerable.Range(0, 5), c => chunk.GetTile(c, 1, 0) == 34);
+        Generator.AddIdToChunk(chunk, Generator.GetEmptySpots(chunk, TileIDSet.Vegas, 0, 0), Generator.IsSpotGoodForCoin, 0f, () => TileIDSet.Vegas.CoinID);
+        Assert.DoesNotContain(Enumerable.Range(0, 5), c => chunk.GetTile(c, 1, 0) == TileIDSet.Vegas.CoinID);
         LinkedList<Vector2> last = new LinkedList<Vector2>(new[] { new Vector2(2, 1) });
-        Generator.AddIdToChunk(chunk, last, Generator.IsSpotGoodForCoin, 1f, () => 34);
-        Assert.Equal(34, chunk.GetTile(2, 1, 0));
+        Generator.AddIdToChunk(chunk, last, Generator.IsSpotGoodForCoin, 1f, () => TileIDSet.Vegas.CoinID);
+        Assert.Equal(TileIDSet.Vegas.CoinID, chunk.GetTile(2, 1, 0));
         Assert.Empty(last);
     }
 
