@@ -509,8 +509,8 @@ public class BResultsOverlay : BBaseOverlay
 
             // Percentages use the old level's requirement; a target above 1 means at least one
             // level was gained, so the first fill runs linearly up to full.
-            float currentPercent = (float)_oldXP / (float)_oldXPToNext;
-            float targetUnclampedPercent = (float)_targetXP / (float)_oldXPToNext;
+            float currentPercent = (float)_oldXP / _oldXPToNext;
+            float targetUnclampedPercent = (float)_targetXP / _oldXPToNext;
             float targetPercent = Mathf.Clamp01(targetUnclampedPercent);
 
             // No need to slide if nothing has changed...

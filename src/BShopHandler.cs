@@ -133,9 +133,9 @@ public class BShopHandler : MonoBehaviour
 	    iapItemsFallback = ProductCatalog.LoadDefaultCatalog().allProducts;
 	    // Uses live store products only when online. Otherwise iapItems stays null and
 	    // getIAPProductPrice reads the bundled default catalog.
-	    StartCoroutine(BInternetConnection.IsInternetAvailable(action =>
+	    StartCoroutine(BInternetConnection.IsInternetAvailable(available =>
 	    {
-		    if (action)
+		    if (available)
 		    {
 			    iapItems = StoreListener.IAPItems;
 		    }
@@ -642,15 +642,15 @@ public class BShopHandler : MonoBehaviour
 
            			if (CurrentTab == ShopTab.Gear)
            			{
-           				Gear enumCheck = Utilities.GetEnum<Gear>(currentItemIndex + 1);
-           				if (PlayerManager.IsGearReinforced(enumCheck))
+           				Gear gear = Utilities.GetEnum<Gear>(currentItemIndex + 1);
+           				if (PlayerManager.IsGearReinforced(gear))
            				{
 		           			gearUsesLabel.text = currentShopItem.Length > 0 ? "Reinforced!" : string.Empty;
            				}
-           				else if (PlayerManager.IsGearUnlocked(enumCheck))
+           				else if (PlayerManager.IsGearUnlocked(gear))
            				{
-           					string damagedText = PlayerManager.GearStrength(enumCheck) > 0 ? string.Empty : "<color=#EB1840>";
-		           			gearUsesLabel.text = currentShopItem.Length > 0 ? $"{damagedText}Uses Left: {PlayerManager.GearStrength(enumCheck)}" : string.Empty;
+           					string damagedText = PlayerManager.GearStrength(gear) > 0 ? string.Empty : "<color=#EB1840>";
+		           			gearUsesLabel.text = currentShopItem.Length > 0 ? $"{damagedText}Uses Left: {PlayerManager.GearStrength(gear)}" : string.Empty;
            				}
            				else
            				{
@@ -689,10 +689,10 @@ public class BShopHandler : MonoBehaviour
         }
         
         float normalizedScrollX = scrollRect.horizontalNormalizedPosition;
-        int modified = currentItemCount - 1;
+        int lastIndex = currentItemCount - 1;
         // The snap target is index / (count - 1). With 5 items and index 3, that is 0.75. One item
         // gives 0 / 0, and Clamp01 of NaN is not guaranteed to be 0.
-        float nearestNormalixedX = Mathf.Clamp01(determineIndex() / ((float)modified));
+        float nearestNormalixedX = Mathf.Clamp01(determineIndex() / ((float)lastIndex));
         float timer = 0f;
 
         // A 0.2 second linear ease. The final set lands exactly on the target, since the timer can
@@ -723,11 +723,10 @@ public class BShopHandler : MonoBehaviour
     private int determineIndex()
     {
         float currentPos = scrollRect.horizontalNormalizedPosition;
-        int modified = currentItemCount - 1;
+        int lastIndex = currentItemCount - 1;
         // Inverse of the snap mapping: position 0.6 with 5 items gives round(2.4) = 2. The clamp
         // keeps elastic overscroll within range.
-        int idealX = Mathf.Clamp(Mathf.RoundToInt(modified * currentPos), 0, modified);
-        return idealX;
+        return Mathf.Clamp(Mathf.RoundToInt(lastIndex * currentPos), 0, lastIndex);
     }
 
     private void updateCurrentItemIndex()
@@ -975,10 +974,10 @@ public class BShopHandler : MonoBehaviour
 
     private float getWidthForItemCount(int _length)
     {
-        int modified = _length - 1;
+        int lastIndex = _length - 1;
         // The content is one viewport width plus (n - 1) * (200 + 80). With 5 items, that is the
         // viewport width plus 1120. This lets the first and last items reach the centre.
-        return ((RectTransform)(contentParent.parent)).rect.width + (modified * imageWidth) + (modified * padding);
+        return ((RectTransform)(contentParent.parent)).rect.width + (lastIndex * imageWidth) + (lastIndex * padding);
     }
 
     private void createRefreshableTabChildren(ShopTab _tab, ref RectTransform[] _tabContent)

@@ -82,13 +82,13 @@ public class BStatItemUI : MonoBehaviour
 
 			if (i >= baseStatCount)
 			{
-				int modifiedI = i - baseStatCount;
+				int slotIndex = i - baseStatCount;
 
-				if (modifiedI < acquiredCount)
+				if (slotIndex < acquiredCount)
 				{
 					createAcquiredAtLocation(startX, out rt);
 				}
-				else if (PlayerManager.IsCharacterUnlocked(BCharacterSelectUI.CurrentCharacter) && modifiedI == acquiredCount)
+				else if (PlayerManager.IsCharacterUnlocked(BCharacterSelectUI.CurrentCharacter) && slotIndex == acquiredCount)
 				{
 					createAddAtLocation(startX, out rt);
 				}
@@ -97,12 +97,12 @@ public class BStatItemUI : MonoBehaviour
 					createLockedAtLocation(startX, out rt);
 				}
 
-				if (PlayerManager.IsCharacterUnlocked(BCharacterSelectUI.CurrentCharacter) && modifiedI == acquiredCount)
+				if (PlayerManager.IsCharacterUnlocked(BCharacterSelectUI.CurrentCharacter) && slotIndex == acquiredCount)
 				{
-					addSelectable(rt, modifiedI, buttons);
+					addSelectable(rt, slotIndex, buttons);
 				}
 
-				buttons[modifiedI] = rt;
+				buttons[slotIndex] = rt;
 			}
 			else
 			{
@@ -156,7 +156,7 @@ public class BStatItemUI : MonoBehaviour
 	/// Turns the add slot into a button. Confirming swaps it for an acquired pip and moves the add
 	/// button onto the next extra slot.
 	/// </summary>
-	private Button addSelectable(RectTransform rt, int modifiedI, RectTransform[] _buttons)
+	private Button addSelectable(RectTransform rt, int slotIndex, RectTransform[] _buttons)
 	{
 		Button selectable = rt.gameObject.AddComponent<Button>();
 
@@ -182,15 +182,15 @@ public class BStatItemUI : MonoBehaviour
 
 				// The last extra slot has index 2, so there is no further slot to turn into an add
 				// button.
-				if (modifiedI < 2)
+				if (slotIndex < 2)
 				{
-					RectTransform next = _buttons[modifiedI + 1];
+					RectTransform next = _buttons[slotIndex + 1];
 
 					createAddAtLocation(next.transform.localPosition.x, out newRt, false);
-					addSelectable(newRt, modifiedI + 1, _buttons);
+					addSelectable(newRt, slotIndex + 1, _buttons);
 					Destroy(next.gameObject);
 
-					_buttons[modifiedI + 1] = newRt;
+					_buttons[slotIndex + 1] = newRt;
 				}
 			});
 		});
@@ -226,7 +226,7 @@ public class BStatItemUI : MonoBehaviour
 		}
 
 		// Costs one stat point. The overlay itself spends the point before this callback runs.
-		BUpgradeConfirmOverlay.InitBuyOrEquipCanvas(type.ToString(), description, "Spend Point", null, (uint)1, BUpgradeConfirmOverlay.CurrencyType.Stat, () =>
+		BUpgradeConfirmOverlay.InitBuyOrEquipCanvas(type.ToString(), description, "Spend Point", null, 1, BUpgradeConfirmOverlay.CurrencyType.Stat, () =>
 		{
 			_updateUIAction.Invoke();
 			BCharacterSelectUI.CurrentAcquiredStat.IncrementStat(type);

@@ -49,9 +49,9 @@ public class BTurretHazard : MonoBehaviour
         // the level.
         if (pos.x < Camera.main.transform.position.x)
         {
-            Vector3 scalePos = transform.parent.localScale;
-            scalePos.x = Mathf.Abs(scalePos.x) * -1;
-            transform.parent.localScale = scalePos;
+            Vector3 parentScale = transform.parent.localScale;
+            parentScale.x = Mathf.Abs(parentScale.x) * -1;
+            transform.parent.localScale = parentScale;
         }
 
 
@@ -126,8 +126,8 @@ public class BTurretHazard : MonoBehaviour
         {
             // Dividing by the time scale gives the real playback time. A 1 s clip at 1.25x takes
             // 0.8 s.
-            var clip = Utilities.GetTimeForClip(spineAnim, "Attack") / entry.timeScale;
-            waitForShootEnd = new WaitForSeconds(clip);
+            var playbackTime = Utilities.GetTimeForClip(spineAnim, "Attack") / entry.timeScale;
+            waitForShootEnd = new WaitForSeconds(playbackTime);
         }
 
         StartCoroutine(cooldownFire());

@@ -178,10 +178,10 @@ public class BWinAPrizeOverlay : BBaseOverlay
         
         // The gift is spawned only when the one-shot "Press" animation completes; closing the gift
         // then tears down the machine.
-        spineAnim.AnimationState.SetAnimation(0, "Press", false).Complete += triggered =>
+        spineAnim.AnimationState.SetAnimation(0, "Press", false).Complete += entry =>
         {
-            BGiftOverlay go = BGiftOverlay.SpawnGift(GiftSpawner.GetItemForWinAPrizeGift());
-            go.OnClose = destroyOverlay;
+            BGiftOverlay gift = BGiftOverlay.SpawnGift(GiftSpawner.GetItemForWinAPrizeGift());
+            gift.OnClose = destroyOverlay;
         };
 
         // Queued after "Press" on the same track, so the machine loops "Idle2" once the press
