@@ -272,8 +272,8 @@ public static class Generator {
     /// <param name="_enemyId">Enemy (as id) to set</param>
     public static bool IsSpotGoodForEnemy( tk2dTileMap _chunk, LinkedListNode<Vector2> _node, int _enemyId ) {
         // Karate pigeons and slime piles are limited to one per row instead of two.
-        bool doesByPigeon = _enemyId == CurrentIDSet.EnemyIDMapping[EnemyType.KaratePigeon];
-        bool doesBySlime = _enemyId == CurrentIDSet.EnemyIDMapping[EnemyType.SlimePile];
+        bool isPigeon = _enemyId == CurrentIDSet.EnemyIDMapping[EnemyType.KaratePigeon];
+        bool isSlime = _enemyId == CurrentIDSet.EnemyIDMapping[EnemyType.SlimePile];
         int _col = (int)_node.Value.x;
         int _row = (int)_node.Value.y;
         // Make sure there's a floor beneath the enemy
@@ -297,7 +297,7 @@ public static class Generator {
         // Make sure there's no enemies already on the same row, or nearby
         int enemyCount = 0;
         int enemiesQueriedCount = 0;
-        int maxEnemiesPerRow = doesByPigeon || doesBySlime ? 1 : 2; // slimes and pigeons can hide easily, so we can report otherwise
+        int maxEnemiesPerRow = isPigeon || isSlime ? 1 : 2; // slimes and pigeons can hide easily, so we can report otherwise
         int[] enemyMappings = CurrentIDSet.EnemyIDMapping.Values.ToArray();
         // Find out if less than the max amount of enemies are on the same row
         for ( int i = 1; i <= _chunk.width - 2; i++ ) {
@@ -373,15 +373,15 @@ public static class Generator {
         // the row.
         int otherEnd = _col == min ? max : min;
         bool enemyDoorToTheSide = false;
-        bool enemyDoorOnTop = false;
+        bool transporterAtEdge = false;
         for ( int i = min; !enemyDoorToTheSide && i <= max; i++ ) {
             enemyDoorToTheSide = _chunk.GetTile(i, _row, MAIN_LAYER) == CurrentIDSet.SwitchID;
         }
         // Also rejects a row where a transporter sits in an edge column.
-        enemyDoorOnTop = (_chunk.GetTile(min - 1, _row, MAIN_LAYER) == CurrentIDSet.SecretRoomTransporterID) || (_chunk.GetTile(max + 1, _row, MAIN_LAYER) == CurrentIDSet.SecretRoomTransporterID);
+        transporterAtEdge = (_chunk.GetTile(min - 1, _row, MAIN_LAYER) == CurrentIDSet.SecretRoomTransporterID) || (_chunk.GetTile(max + 1, _row, MAIN_LAYER) == CurrentIDSet.SecretRoomTransporterID);
         return (_col == min || _col == max)
                 && !enemyDoorToTheSide
-                && !enemyDoorOnTop
+                && !transporterAtEdge
                 && _chunk.GetTile(otherEnd, _row, MAIN_LAYER) != CurrentIDSet.TurretID
                 && _chunk.GetTile(_col, _row + 5, MAIN_LAYER) != CurrentIDSet.TurretID
                 && _chunk.GetTile(_col, _row - 5, MAIN_LAYER) != CurrentIDSet.TurretID;

@@ -9,7 +9,7 @@ internal static class LocalNotification {
     static LocalNotification() {
         // Runs on first use of any member, so badge, alert and sound types are registered before
         // the first schedule or cancel.
-        NPBinding.NotificationService.RegisterNotificationTypes((NotificationType)((uint)NotificationType.Badge | (uint)NotificationType.Alert | (uint)NotificationType.Sound));
+        NPBinding.NotificationService.RegisterNotificationTypes(NotificationType.Badge | NotificationType.Alert | NotificationType.Sound);
     }
     
     // Only specific to ios

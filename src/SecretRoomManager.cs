@@ -223,12 +223,12 @@ public static class SecretRoomManager
         // Opens the room's wall on the side facing the entry. Single throws unless exactly one
         // Transporter prefab is in that column.
         int xToRemove = _fromWorldRight ? secretTKMap.width - 1 : 0;
-        tk2dTileMap.TilemapPrefabInstance list = secretTKMap.TilePrefabsList.Single(item => item.x == xToRemove && item.instance.name.Contains("Transporter"));
-        Object.Destroy(list.instance);
+        tk2dTileMap.TilemapPrefabInstance transporter = secretTKMap.TilePrefabsList.Single(item => item.x == xToRemove && item.instance.name.Contains("Transporter"));
+        Object.Destroy(transporter.instance);
         // replace boundary tiles
-        secretTKMap.SetTile(xToRemove, list.y - 1, 0, 2);
-        secretTKMap.SetTile(xToRemove, list.y, 0, 2);
-        secretTKMap.SetTile(xToRemove, list.y + 1, 0, 2);
+        secretTKMap.SetTile(xToRemove, transporter.y - 1, Generator.MAIN_LAYER, 2);
+        secretTKMap.SetTile(xToRemove, transporter.y, Generator.MAIN_LAYER, 2);
+        secretTKMap.SetTile(xToRemove, transporter.y + 1, Generator.MAIN_LAYER, 2);
         secretTKMap.ForceBuild();
         BLevelGenerator.CreateEnvironmentLines(secretTKMap);
 
